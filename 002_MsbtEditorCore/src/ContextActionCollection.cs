@@ -45,7 +45,7 @@ public sealed class ContextActionCollection : IEnumerable<ContextActionGroup>
 
     public bool TryGet(string id, [MaybeNullWhen(false)] out ContextActionGroup group) => _groups.TryGetValue(id, out group);
     
-    public void Add(string groupId, params IEnumerable<ContextAction> actions)
+    public void AddToGroup(string groupId, params IEnumerable<ContextAction> actions)
     {
         if (_groups.TryGetValue(groupId, out var group))
         {

@@ -20,7 +20,7 @@ public sealed class FileStorageProvider : IStorageProvider
         _fileInfo = fileInfo;
     }
 
-    public FileStorageProvider(string filePath, bool isVirtual)
+    public FileStorageProvider(string filePath, bool isVirtual = false)
         : this(new FileInfo(filePath), isVirtual)
     {
     }

@@ -1,0 +1,10 @@
+namespace MsbtEditor.Core;
+
+/// <summary>
+/// Side panel of the main layout.
+/// </summary>
+public enum PanelPosition
+{
+    Left,
+    Right
+}

@@ -2191,7 +2191,7 @@ internal sealed class AppStateService : IAppStateService, IDisposable
                         OnClick = () =>
                         {
                             // TogglePanel is synchronous, so a completed task is returned.
-                            this._layoutManager.TogglePanel(PanelPosition.Left);
+                            this._layoutManager.TogglePanel(PanelPosition.Right);
                             return Task.CompletedTask;
                         }
                     }

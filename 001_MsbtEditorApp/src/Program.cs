@@ -59,7 +59,7 @@ internal static class Program
         builder.Services.AddSingleton<IGameConfigSerializer, GameConfigSerializer>();
         builder.Services.AddSingleton<IRemoteGameConfigSource>(provider => new IndexGameConfigSource(
             provider.GetRequiredService<IHttpClientFactory>(),
-            "https://configs.example/gcf-index.json",
+            builder.Configuration["GameConfigIndexUrl"] ?? "https://configs.example/gcf-index.json",
             "default"));
         // EnsureInitialized has the store set up eagerly rather than on first request.
         builder.Services.AddSingleton<IGameConfigStore, GameConfigStore>()

@@ -36,7 +36,7 @@ internal sealed partial class UpdateService : IUpdateService
         // The channel is the runtime id from GetRid, e.g. "win-x64" or "osx-arm64", so each
         // platform only receives its own packages.
         var options = new UpdateOptions { ExplicitChannel = GetRid() };
-        var locator = UpdateLocator.CreateDefault(logger);
+        var locator = VelopackLocator.CreateDefaultForPlatform();
         _updateManager = new UpdateManager(UpdateFileUrl, options, locator);
 
         if (settings.CurrentValue.CheckOnStart)

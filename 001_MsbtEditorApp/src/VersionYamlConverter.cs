@@ -3,6 +3,7 @@ using MsbtEditor.Core;
 using YamlDotNet.Core;
 using YamlDotNet.Core.Events;
 using YamlDotNet.Serialization;
+using Version = System.Version;
 
 namespace MsbtEditor.App;
 

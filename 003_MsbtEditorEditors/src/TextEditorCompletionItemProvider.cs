@@ -57,7 +57,7 @@ namespace MsbtEditor.Editors
                 Suggestions = []
             };
 
-            var model = await Global.GetModel(_runtimeProvider.Runtime, modelUri);
+            var model = await BlazorMonaco.Editor.Global.GetModel(_runtimeProvider.Runtime, modelUri);
             // Models not created through the text editor factory have no cache entry and get an
             // empty list.
             if (!_modelCache.TryGet(model.Id, out var m, out var file)) return result;
@@ -146,6 +146,7 @@ namespace MsbtEditor.Editors
                 TextEditorCompletionItemType.Issue         => CompletionItemKind.Issue,
                 TextEditorCompletionItemType.File          => CompletionItemKind.File,
                 TextEditorCompletionItemType.Folder        => CompletionItemKind.Folder,
+                TextEditorCompletionItemType.EnumMember    => CompletionItemKind.EnumMember,
                 _                                          => CompletionItemKind.Property
             };
         }

@@ -80,5 +80,9 @@ public enum TextEditorCompletionItemType
     /// <summary>
     /// Represents a "Folder" completion item.
     /// </summary>
-    Folder
+    Folder,
+    /// <summary>
+    /// Represents an "Enum Member" completion item.
+    /// </summary>
+    EnumMember
 }

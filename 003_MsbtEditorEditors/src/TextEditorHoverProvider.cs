@@ -47,7 +47,7 @@ namespace MsbtEditor.Editors
             TextEditorHoverContext? hoverContext;
             IEnumerable<string>     lines;
 
-            var model = await Global.GetModel(_runtimeProvider.Runtime, modelUri);
+            var model = await BlazorMonaco.Editor.Global.GetModel(_runtimeProvider.Runtime, modelUri);
             // Models without a cache entry get an empty hover.
             if (!_modelCache.TryGet(model.Id, out var m, out var file)) return new Hover();
             var wordInfo = await model.GetWordAtPosition(position);

@@ -43,10 +43,10 @@ internal sealed class TextEditorBracketPairTokenConverter : JsonConverter<TextEd
 public sealed class TextEditorTokenMatch
 {
     public TextEditorTokenMatch(
-        [StringSyntax(StringSyntaxAttribute.Regex)] string match,
+        [StringSyntax(StringSyntaxAttribute.Regex)] string regex,
         params IEnumerable<TextEditorTokenType> tokens)
     {
-        Match = match;
+        Match = regex;
         Tokens = tokens;
     }
 

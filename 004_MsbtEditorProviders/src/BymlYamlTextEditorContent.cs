@@ -4,6 +4,7 @@ using AeonSake.NintendoTools.Serializers.Byml;
 using MsbtEditor.Editors;
 using YamlDotNet.Serialization;
 using YamlDotNet.Serialization.NamingConventions;
+using YamlDotNet.Serialization.NodeTypeResolvers;
 
 namespace MsbtEditor.Providers;
 
@@ -52,6 +53,8 @@ internal sealed class BymlYamlTextEditorContent(BymlFileData file) : ITextEditor
         Deserializer = new DeserializerBuilder()
             .WithNamingConvention(CamelCaseNamingConvention.Instance)
             .WithTypeConverter(converter)
+            // The converter reads the node tags itself, including a tag on the root node.
+            .WithoutNodeTypeResolver<PreventUnknownTagsNodeTypeResolver>()
             .Build();
     }
 }

@@ -169,8 +169,8 @@ internal sealed partial class BymlYamlTypeConverter : YamlTypeConverter<IBymlNod
                 emitter.EmitMappingKey("alignment");
                 emitter.EmitScalar(alignedBinaryData.Alignment);
                 emitter.EmitMappingKey("value");
-                // ForcedPlain keeps the base64 text unquoted so it reads back as the same string.
-                emitter.EmitScalar(Convert.ToBase64String(alignedBinaryData.Value), ScalarStyle.ForcedPlain);
+                // ForcePlain keeps the base64 text unquoted so it reads back as the same string.
+                emitter.EmitScalar(Convert.ToBase64String(alignedBinaryData.Value), ScalarStyle.ForcePlain);
                 emitter.EmitMappingEnd();
                 return;
 
@@ -255,7 +255,7 @@ internal sealed partial class BymlYamlTypeConverter : YamlTypeConverter<IBymlNod
 
             case BymlNullValue:
                 // Null is an empty plain scalar carrying "!null", so the tag alone holds the type.
-                emitter.EmitScalar(string.Empty, "!null", ScalarStyle.ForcedPlain);
+                emitter.EmitScalar(string.Empty, "!null", ScalarStyle.ForcePlain);
                 return;
 
             default:
@@ -325,7 +325,7 @@ internal sealed partial class BymlYamlTypeConverter : YamlTypeConverter<IBymlNod
     {
         if (!referenceMap.Contains(node))
         {
-            emitter.EmitScalar(Convert.ToBase64String(node.Value), "!bin", ScalarStyle.ForcedPlain);
+            emitter.EmitScalar(Convert.ToBase64String(node.Value), "!bin", ScalarStyle.ForcePlain);
             return;
         }
 
@@ -337,7 +337,7 @@ internal sealed partial class BymlYamlTypeConverter : YamlTypeConverter<IBymlNod
 
         anchorName = $"ref{writtenAnchors.Count + 1}";
         writtenAnchors.Add(node, anchorName);
-        emitter.EmitScalar(Convert.ToBase64String(node.Value), anchorName, "!bin", ScalarStyle.ForcedPlain);
+        emitter.EmitScalar(Convert.ToBase64String(node.Value), anchorName, "!bin", ScalarStyle.ForcePlain);
     }
 
     private static IBymlNode ReadNode(IParser parser, Dictionary<string, IBymlNode> anchors, string path)

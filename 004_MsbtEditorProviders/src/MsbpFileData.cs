@@ -19,4 +19,9 @@ internal sealed class MsbpFileData : FileData
 	/// Static, so all instances share one reader.
 	/// </summary>
 	private static readonly MsbpFileReader Reader = new();
+
+	/// <summary>
+	/// Reads the message project.
+	/// </summary>
+	public Task<MsbpFile> LoadModel() => ReadAsync(Reader.Read);
 }

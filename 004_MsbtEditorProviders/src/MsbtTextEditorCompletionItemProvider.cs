@@ -62,7 +62,7 @@ namespace MsbtEditor.Providers
                     if (attr.Type != ValueType.Enum) continue;
                     foreach (var value in attr.EnumValues)
                     {
-                        data.AttributeValues.Add(attr.Name, new()
+                        data.AttributeValues.Add(attr.Name, new TextEditorCompletionItem()
                         {
                             Label = value,
                             Documentation = string.Empty,
@@ -71,7 +71,7 @@ namespace MsbtEditor.Providers
                         });
                         // Same values with a leading space, used when completion fires on ":"
                         // alone so the inserted text still reads "name: value".
-                        data.AttributeValues2.Add(attr.Name, new()
+                        data.AttributeValues2.Add(attr.Name, new TextEditorCompletionItem()
                         {
                             Label = value,
                             Documentation = string.Empty,
@@ -94,7 +94,7 @@ namespace MsbtEditor.Providers
                         sb.Append(":${").Append(++i).Append(':').Append(tag.TypeMap.First().NameOrValue).Append('}');
                         foreach (var type in tag.TypeMap)
                         {
-                            data.TagTypes.Add(tag.Name, new()
+                            data.TagTypes.Add(tag.Name, new TextEditorCompletionItem()
                             {
                                 Label = type.NameOrValue,
                                 Documentation = type.Description,
@@ -108,7 +108,7 @@ namespace MsbtEditor.Providers
                         sb.Append(":${").Append(++i).Append(':').Append(tag.TypeIds[0]).Append('}');
                         foreach (var type in tag.TypeIds)
                         {
-                            data.TagTypes.Add(tag.Name, new()
+                            data.TagTypes.Add(tag.Name, new TextEditorCompletionItem()
                             {
                                 Label = type.ToString(),
                                 Documentation = string.Empty,
@@ -136,7 +136,7 @@ namespace MsbtEditor.Providers
                             args.Append("=\"${1:");
                             AddDefaultValue(args, argument).Append("}\"");
 
-                            data.Arguments.Add(tag.Name, new()
+                            data.Arguments.Add(tag.Name, new TextEditorCompletionItem()
                             {
                                 Label = argument.Name,
                                 Documentation = argument.Description,
@@ -150,7 +150,7 @@ namespace MsbtEditor.Providers
                                 var key = tag.Name + "//" + argument.Name;
                                 foreach (var value in argument.ValueMap)
                                 {
-                                    data.ArgumentValues.Add(key, new()
+                                    data.ArgumentValues.Add(key, new TextEditorCompletionItem()
                                     {
                                         Label = value.NameOrValue,
                                         Documentation = value.Description,
@@ -325,7 +325,7 @@ namespace MsbtEditor.Providers
             return data.Attributes.Where(attr => !foundAttributes.Contains(attr.Label));
         }
 
-        private static string GetDefaultValue(AttributeInfo attribute)
+        private static string GetDefaultValue(MsbtAttributeInfo attribute)
         {
             return attribute.Type switch
             {

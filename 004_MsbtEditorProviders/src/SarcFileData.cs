@@ -143,7 +143,7 @@ namespace MsbtEditor.Providers
 
                 nodes[i] = new SarcContent
                 {
-                    Name = file.GetFilePath()[(InternalFilePath.Length + 1)..],
+                    Name = file.GetFilePath()[(GetFilePath().Length + 1)..],
                     Data = await File.ReadAllBytesAsync(file.InternalFilePath, token),
                 };
             });

@@ -125,7 +125,7 @@ public class FileBrowserPanel : ComponentBase, IDisposable
         __builder.AddComponentParameter(14, "Header", "Loaded Files");
         __builder.AddAttribute(15, "ChildContent", (RenderFragment)delegate (RenderTreeBuilder __builder2)
         {
-            __builder2.OpenComponent<FileList>(16);
+            __builder2.OpenComponent<FileList.FileList>(16);
             __builder2.AddComponentParameter(17, "List", RuntimeHelpers.TypeCheck(FileListService));
             // The list gets two providers: per-file actions built here, and a context action
             // collection from the injected provider.

@@ -1,0 +1,34 @@
+// Stand-in for ElectronNET.API's file dialog entities.
+namespace ElectronNET.API.Entities;
+
+/// <summary>Options of an open dialog.</summary>
+public sealed class OpenDialogOptions
+{
+    public string? Title { get; set; }
+    public string? DefaultPath { get; set; }
+    public FileFilter[] Filters { get; set; } = [];
+    public OpenDialogProperty[] Properties { get; set; } = [OpenDialogProperty.openFile];
+}
+
+/// <summary>What an open dialog picks.</summary>
+public enum OpenDialogProperty
+{
+    openFile,
+    openDirectory,
+    multiSelections
+}
+
+/// <summary>Options of a save dialog.</summary>
+public sealed class SaveDialogOptions
+{
+    public string? Title { get; set; }
+    public string? DefaultPath { get; set; }
+    public FileFilter[] Filters { get; set; } = [];
+}
+
+/// <summary>A named set of file extensions (without dots; "*" for all).</summary>
+public sealed class FileFilter
+{
+    public string? Name { get; set; }
+    public string[] Extensions { get; set; } = [];
+}

@@ -1,0 +1,126 @@
+using System.Text.Json;
+using BlazorMonaco.Editor;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.JSInterop;
+using MsbtEditor.Core;
+using MsbtEditor.Editors;
+
+namespace MsbtEditor.Tests.Editors;
+
+public sealed class TextEditorProviderTests
+{
+    private readonly RecordingJsRuntime _js = new();
+    private readonly ITextEditorProvider _provider;
+
+    public TextEditorProviderTests()
+    {
+        _provider = new ServiceCollection()
+            .AddEditors()
+            .AddSingleton<IJsRuntimeProvider>(_js)
+            .BuildServiceProvider()
+            .GetRequiredService<ITextEditorProvider>();
+    }
+
+    [Fact]
+    public void EachRegistrationAddsAFactoryForItsTypeAndTheFirstIsTheDefault()
+    {
+        _provider.Register(Options<TextFile>("YAML", "yaml"));
+        _provider.Register(Options<TextFile>("JSON", "json"));
+        _provider.Register(Options<OtherFile>("MSBT", "msbt"));
+
+        Assert.True(_provider.HasFactory<TextFile>());
+        Assert.Equal(["Text Editor (YAML)", "Text Editor (JSON)"], _provider.GetFactories<TextFile>().Select(f => f.Name));
+        Assert.Single(_provider.GetFactories<OtherFile>());
+        Assert.False(_provider.HasFactory<FileData>());
+        Assert.Empty(_provider.GetFactories<FileData>());
+    }
+
+    [Fact]
+    public void RegisterHandsTheLanguageAndItsSyntaxToMonaco()
+    {
+        _provider.Register(new TextEditorOptions<TextFile>
+        {
+            Language = "msbt",
+            Factory = _ => new Content(false),
+            LanguageConfiguration = new TextEditorLanguageConfiguration { AutoClosingPairs = [new("{{", "}}")] },
+            TokenProvider = new TextEditorTokenProvider
+            {
+                DefaultToken = string.Empty,
+                IgnoreCase = true,
+                Tokenizer = new()
+                {
+                    ["root"] =
+                    [
+                        new TextEditorTokenMatch(regex: "^%%%$", tokens: ["delimiter", "@header"]),
+                        new TextEditorTokenMatch(@"(\{\{)(\w*)", "delimiter", new TextEditorTokenType("keyword", "@tag"))
+                    ]
+                },
+                Brackets = [new("{{", "}}", "delimiter.curly")]
+            }
+        });
+
+        Assert.Equal(["monaco.languages.register", "monaco.languages.setMonarchTokensProvider", "monaco.languages.setLanguageConfiguration"],
+            _js.Calls.Select(c => c.Identifier).Where(i => i.StartsWith("monaco.languages.")));
+        Assert.Equal("""{"defaultToken":"","ignoreCase":true,"tokenizer":{"root":[["^%%%$","delimiter","@header"],["(\\{\\{)(\\w*)",["delimiter",{"token":"keyword","next":"@tag"}]]]},"brackets":[["{{","}}","delimiter.curly"]]}""",
+            Argument("monaco.languages.setMonarchTokensProvider"));
+        Assert.Equal("""{"autoClosingPairs":[{"open":"{{","close":"}}"}]}""", Argument("monaco.languages.setLanguageConfiguration"));
+    }
+
+    [Theory]
+    [InlineData(false, false, false)]
+    [InlineData(true, false, true)]
+    [InlineData(false, true, true)]
+    public async Task EditorIsReadOnlyWhenTheFileOrTheContentIs(bool fileReadOnly, bool contentReadOnly, bool expected)
+    {
+        _provider.Register(Options<TextFile>("Text", "plaintext", contentReadOnly));
+
+        var data = await _provider.GetFactories<TextFile>().First().CreateEditor(new TextFile(fileReadOnly));
+
+        Assert.Equal(expected, data.IsReadOnly);
+    }
+
+    private string Argument(string identifier) => ((JsonElement)_js.Calls.Single(c => c.Identifier == identifier).Args![1]!).GetRawText();
+
+    private static TextEditorOptions<T> Options<T>(string name, string language, bool readOnly = false) where T : FileData => new()
+    {
+        DisplayName = name,
+        Language = language,
+        Factory = _ => new Content(readOnly)
+    };
+
+    private class TextFile(bool readOnly = false) : FileData(new FileStorageProvider("a.txt"))
+    {
+        public override bool IsReadOnly => readOnly;
+    }
+
+    private sealed class OtherFile() : FileData(new FileStorageProvider("b.msbt"));
+
+    private sealed class Content(bool readOnly) : ITextEditorContent
+    {
+        public bool IsReadOnly => readOnly;
+        public Task<string> Load() => Task.FromResult("text");
+        public Task Save(string content) => Task.CompletedTask;
+    }
+
+    /// <summary>
+    /// Records every call, its own module's included; a created model gets a fresh id.
+    /// </summary>
+    private sealed class RecordingJsRuntime : IJSRuntime, IJSObjectReference, IJsRuntimeProvider
+    {
+        public List<(string Identifier, object?[]? Args)> Calls { get; } = [];
+        public IJSRuntime Runtime => this;
+
+        public ValueTask<TValue> InvokeAsync<TValue>(string identifier, object?[]? args)
+        {
+            Calls.Add((identifier, args));
+            object? result = typeof(TValue) == typeof(TextModel) ? new TextModel { Id = Guid.NewGuid().ToString() }
+                : typeof(TValue) == typeof(IJSObjectReference) ? this : default(TValue);
+            return ValueTask.FromResult((TValue)result!);
+        }
+
+        public ValueTask<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, object?[]? args)
+            => InvokeAsync<TValue>(identifier, args);
+
+        public ValueTask DisposeAsync() => ValueTask.CompletedTask;
+    }
+}

@@ -1,0 +1,241 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Microsoft.Extensions.DependencyInjection;
+using MsbtEditor.App;
+using MsbtEditor.Core;
+using MsbtEditor.Providers;
+
+namespace MsbtEditor.Tests.GameConfig;
+
+/// <summary>
+/// The game-config store and service, registered as Program does, against the files of
+/// stubs/gameconfig-server served from a local listener.
+/// </summary>
+public sealed class GameConfigStoreTests : IDisposable
+{
+    private readonly string _dataFolder = Directory.CreateTempSubdirectory().FullName;
+    private readonly Dictionary<string, string> _files;
+    private readonly HttpListener _listener = new();
+    private readonly string _indexUrl;
+    private ServiceProvider _provider;
+
+    public GameConfigStoreTests()
+    {
+        // The test project copies stubs/gameconfig-server next to the tests.
+        _files = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "gameconfig-server"))
+            .ToDictionary(file => Path.GetFileName(file), File.ReadAllText);
+
+        var tcp = new TcpListener(IPAddress.Loopback, 0);
+        tcp.Start();
+        var port = ((IPEndPoint)tcp.LocalEndpoint).Port;
+        tcp.Stop();
+        _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+        _listener.Start();
+        _ = Serve();
+        _indexUrl = $"http://127.0.0.1:{port}/gcf-index.json";
+
+        File.WriteAllText(Path.Combine(_dataFolder, "settings.json"), """{"GameConfig":{"CheckOnStart":false}}""");
+        _provider = Start();
+    }
+
+    private GameConfigStore Store => (GameConfigStore)_provider.GetRequiredService<IGameConfigStore>();
+
+    private IGameConfigService Service => _provider.GetRequiredService<IGameConfigService>();
+
+    [Fact]
+    public void FreshStartShowsAndListsTheDefaultWithEveryConfigKey()
+    {
+        Assert.Same(Store.Default, Service.CurrentEntry);
+        Assert.Same(Store.Default, Assert.Single(Store.Entries));
+        Assert.Equal("Default", Service.CurrentEntry.DisplayName);
+        Assert.True(Service.CurrentEntry.ReadOnly);
+        Assert.Equal(_provider.GetServices<IGameConfigTypeInfo>().Select(info => info.Key).Order(),
+            Service.CurrentConfig.Configs.Keys.Order());
+    }
+
+    [Fact]
+    public async Task DownloadedConfigIsListedAndChoosingItReloadsTheProviders()
+    {
+        var remote = await Store.FetchRemote();
+        Assert.Equal(["example-base", "example-extended", "example-future"], remote.Select(entry => entry.Id).Order());
+        await Store.Download(remote.Single(entry => entry.Id == "example-base"));
+        Assert.DoesNotContain(await Store.FetchRemote(), entry => entry.Id == "example-base");
+
+        var entry = Store.Entries.Single(entry => entry.Id == "example-base");
+        var bymlConfig = _provider.GetRequiredService<IGameConfigProvider<BymlConfig>>();
+        var changed = false;
+        bymlConfig.ConfigChanged += (_, _) => changed = true;
+        await Service.Load(entry);
+
+        Assert.True(changed);
+        Assert.Same(entry, Service.CurrentEntry);
+        Assert.Equal(["ExampleKey"], bymlConfig.CurrentValue.Single().Hashes);
+    }
+
+    [Fact]
+    public async Task EditedConfigIsRefusedWhenInvalidAndAppliedWhenValid()
+    {
+        var entry = await Download("example-base");
+        await Service.Load(entry);
+        // As AppStateService does: a reload request loads the current entry again.
+        var reload = Task.CompletedTask;
+        Service.ReloadRequired += (_, _) => reload = Service.Load(Service.CurrentEntry);
+        var file = (GameConfigFileData)Store.GetEditFile(entry);
+        var text = await file.LoadContent();
+
+        var error = await Assert.ThrowsAnyAsync<Exception>(() => file.SaveContent(text.Replace("Byml:", "Nonsense:")));
+        Assert.Contains("Nonsense", error.Message);
+        Assert.Equal(text, await file.LoadContent());
+
+        await file.SaveContent(text.Replace("ExampleKey", "EditedKey"));
+        await reload;
+        Assert.Equal(["EditedKey"], Service.CurrentConfig.Configs.Get<BymlConfig>("Byml").Single().Hashes);
+    }
+
+    [Fact]
+    public async Task UpdateAppearsOnStartAfterTheRemoteCopyChanges()
+    {
+        await Service.Load(await Download("example-base"));
+        _provider.GetRequiredService<ISettingsProvider<GameConfigSettings>>().Update(settings => settings.CheckOnStart = true);
+        _files["gcf-index.json"] = _files["gcf-index.json"].Replace(
+            "\"version\": \"1\", \"url\": \"example-base.yaml\"", "\"version\": \"2\", \"url\": \"example-base.yaml\"");
+        _files["example-base.yaml"] = _files["example-base.yaml"].Replace("ExampleKey", "UpdatedKey");
+
+        Restart();
+        var entry = Service.CurrentEntry;
+        for (var i = 0; i < 100 && !entry.UpdateAvailable; i++)
+            await Task.Delay(50);
+        Assert.True(entry.UpdateAvailable);
+
+        var reloadRequired = false;
+        Service.ReloadRequired += (_, _) => reloadRequired = true;
+        await Store.Update(entry);
+        Assert.False(entry.UpdateAvailable);
+        Assert.True(reloadRequired);
+        Assert.Equal(["UpdatedKey"], Store.Build(entry).Configs.Get<BymlConfig>("Byml").Single().Hashes);
+    }
+
+    [Fact]
+    public async Task DeleteRemovesTheConfig()
+    {
+        var entry = await Download("example-base");
+        await Service.Load(entry);
+
+        await Store.Delete(entry);
+        Assert.Same(Store.Default, Assert.Single(Store.Entries));
+        Assert.Same(Store.Default, Service.CurrentEntry);
+        Restart();
+        Assert.Same(Store.Default, Assert.Single(Store.Entries));
+    }
+
+    [Fact]
+    public async Task ChoiceSurvivesARestart()
+    {
+        await Service.Load(await Download("example-base"));
+        Restart();
+        Assert.Equal("example-base", Service.CurrentEntry.Id);
+        Assert.Same(Store.Entries.Single(entry => entry.Id == "example-base"), Service.CurrentEntry);
+    }
+
+    [Fact]
+    public async Task InheritedConfigIsMergedParentFirst()
+    {
+        await Download("example-base");
+        await Service.Load(await Download("example-extended"));
+
+        var configs = Service.CurrentConfig.Configs;
+        Assert.Equal(["ExampleKey", "ExtendedKey"], configs.Get<BymlConfig>("Byml").Single().Hashes);
+        Assert.True(configs.Get<SarcConfig>("Sarc").Single().CheckAlignment);
+        Assert.Equal("Example game with the keys of its update.", Service.CurrentConfig.Description);
+    }
+
+    [Theory]
+    [InlineData("Inherits: missing-parent")]
+    [InlineData("Configs: { Unknown: {} }")]
+    [InlineData("Configs: { Bcsv: { Headers: [ { Name: Column, type: nonsense } ] } }")]
+    public async Task InvalidConfigKeepsTheCurrentOne(string yaml)
+    {
+        var entry = await Download("example-base");
+        await Service.Load(entry);
+        var config = Service.CurrentConfig;
+        File.WriteAllText(Path.Combine(_dataFolder, "GameConfigs", "default", "example-base.yaml"), yaml);
+
+        await Assert.ThrowsAnyAsync<Exception>(() => Service.Load(entry));
+        Assert.Same(config, Service.CurrentConfig);
+        Assert.Same(entry, Service.CurrentEntry);
+    }
+
+    [Fact]
+    public async Task ConfigAboveTheAppVersionIsFlagged()
+    {
+        var version = new AppInfo().Version;
+        Assert.True(version.CompareTo((await Download("example-future")).MinVersion) < 0);
+        Assert.False(version.CompareTo((await Download("example-base")).MinVersion) < 0);
+    }
+
+    public void Dispose()
+    {
+        _provider.Dispose();
+        _listener.Close();
+        Directory.Delete(_dataFolder, true);
+    }
+
+    private async Task<IGameConfigEntry> Download(string id)
+    {
+        await Store.Download((await Store.FetchRemote()).Single(entry => entry.Id == id));
+        return Store.Entries.Single(entry => entry.Id == id);
+    }
+
+    private void Restart()
+    {
+        _provider.Dispose();
+        _provider = Start();
+    }
+
+    private ServiceProvider Start()
+    {
+        var services = new ServiceCollection();
+        services.AddLogging();
+        services.AddHttpClient();
+        services.AddProviders();
+        services.AddSingleton<IFilePathProvider>(new TestFilePathProvider(_dataFolder));
+        services.AddSingleton<ISettingsService, SettingsService>();
+        services.AddSettings<GameConfigSettings>("GameConfig");
+        services.AddSingleton<IGameConfigSerializer, GameConfigSerializer>();
+        services.AddSingleton<IRemoteGameConfigSource>(provider => new IndexGameConfigSource(
+            provider.GetRequiredService<IHttpClientFactory>(), _indexUrl, "default"));
+        services.AddSingleton<IGameConfigStore, GameConfigStore>();
+        services.AddScoped<IGameConfigService, GameConfigService>();
+        services.AddConfigConverter<GameConfigYamlConverter>();
+        services.AddConfigConverter<SingleOrArrayYamlConverter>();
+        services.AddConfigConverter<FilePathFilterYamlConverter>();
+        services.AddConfigConverter<NumberYamlConverter<int>>();
+        services.AddConfigConverter<VersionYamlConverter>();
+        return services.BuildServiceProvider();
+    }
+
+    private async Task Serve()
+    {
+        try
+        {
+            while (_listener.IsListening)
+            {
+                var context = await _listener.GetContextAsync();
+                var found = _files.TryGetValue(context.Request.Url!.AbsolutePath.TrimStart('/'), out var text);
+                context.Response.StatusCode = found ? 200 : 404;
+                await context.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes(text ?? string.Empty));
+                context.Response.Close();
+            }
+        }
+        catch (Exception) when (!_listener.IsListening)
+        {
+            // Closing the listener ends the loop.
+        }
+    }
+
+    private sealed class TestFilePathProvider(string dataFolder) : FilePathProvider
+    {
+        public override string DataFolder => dataFolder;
+    }
+}

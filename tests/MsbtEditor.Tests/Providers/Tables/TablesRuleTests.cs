@@ -1,0 +1,43 @@
+namespace MsbtEditor.Tests.Providers.Tables;
+
+public sealed class TablesRuleTests
+{
+    [Theory]
+    [InlineData("A.s8|s8", "A: -5")]
+    [InlineData("B.u8|u8", "B: 200")]
+    [InlineData("C.s16|s16", "C: -300")]
+    [InlineData("D.u16|u16", "D: 60000")]
+    [InlineData("E.s32|s32", "E: -70000")]
+    [InlineData("F.u32|u32", "F: 4000000000")]
+    [InlineData("G.s64|s64", "G: -9000000000")]
+    [InlineData("H.u64|u64", "H: 18446744073709551615")]
+    [InlineData("I.f32|f32", "I: 1.5")]
+    [InlineData("J.f64|f64", "J: 2.25")]
+    [InlineData("K.crc32|crc32", "K: \"Sword\"")]
+    [InlineData("K.crc32|crc32", "K: \"0x0000BEEF\"")]
+    [InlineData("L.mmh3|mmh3", "L: \"Gold\"")]
+    [InlineData("L.mmh3|mmh3", "L: \"0x0000BEEF\"")]
+    [InlineData("M string8|str|8", "M: \"Hi\"")]
+    [InlineData("N.u8[]|u8[]|3", "N: 0x0102FF")]
+    public async Task BcsvColumnOfEachType_SavesAndReopensUnchanged(string header, string value)
+    {
+        var (file, content) = TablesTestFiles.OpenBcsv(TablesTestFiles.Bcsv(["Price|u32"], [1u]));
+        var text = $"%%%\n{header}\n%%%\n\n-- Entry #0\n{value}\n";
+
+        await content.Save(text);
+
+        Assert.Equal(text, (await TablesTestFiles.OpenBcsv(await TablesTestFiles.Bytes(file)).Content.Load()).ReplaceLineEndings("\n"));
+    }
+
+    [Theory]
+    [InlineData("test.jpn", 2)]
+    [InlineData("test.txt", 1)]
+    public async Task NLTextSave_PadsStringsWithTwoZerosOnlyForJpn(string name, int padding)
+    {
+        var (file, content) = TablesTestFiles.OpenNLText(name, TablesTestFiles.NLText(1, "x"));
+
+        await content.Save("--- 0 ---\nA\n--- 1 ---\nBC\n");
+
+        Assert.Equal(TablesTestFiles.NLText(padding, "A", "BC"), await TablesTestFiles.Bytes(file));
+    }
+}

@@ -17,6 +17,7 @@ internal sealed partial class UpdateService : IUpdateService
     private const string ReleaseInfoUrl = "https://gitlab.com/api/v4/projects/00000000/releases";
     private const string ReleasePagePrefix = "https://gitlab.com/example-dev/msbt-editor/-/releases/";
     
+    private readonly string _releaseInfoUrl;
     private readonly IWindowManager _windowManager;
     private readonly IHttpClientFactory _clientFactory;
     private readonly IAppInfo _appInfo;
@@ -27,17 +28,19 @@ internal sealed partial class UpdateService : IUpdateService
     private UpdateState _state;
     private int _progress;
 
-    public UpdateService(IWindowManager windowManager, IHttpClientFactory clientFactory, IAppInfo appInfo, ISettingsProvider<UpdateSettings> settings, Microsoft.Extensions.Logging.ILogger<UpdateService> logger)
+    public UpdateService(IWindowManager windowManager, IHttpClientFactory clientFactory, IAppInfo appInfo, ISettingsProvider<UpdateSettings> settings, Microsoft.Extensions.Logging.ILogger<UpdateService> logger, IConfiguration configuration)
     {
         _windowManager = windowManager;
         _clientFactory = clientFactory;
         _appInfo = appInfo;
         _logger = logger;
+        // The settings UpdateReleaseInfoUrl and UpdateFeedUrl point the check at another server.
+        _releaseInfoUrl = configuration["UpdateReleaseInfoUrl"] ?? ReleaseInfoUrl;
         // The channel is the runtime id from GetRid, e.g. "win-x64" or "osx-arm64", so each
         // platform only receives its own packages.
         var options = new UpdateOptions { ExplicitChannel = GetRid() };
         var locator = VelopackLocator.CreateDefaultForPlatform();
-        _updateManager = new UpdateManager(UpdateFileUrl, options, locator);
+        _updateManager = new UpdateManager(configuration["UpdateFeedUrl"] ?? UpdateFileUrl, options, locator);
 
         if (settings.CurrentValue.CheckOnStart)
         {
@@ -102,7 +105,7 @@ internal sealed partial class UpdateService : IUpdateService
         try
         {
             using var client = _clientFactory.CreateClient();
-            var json = await client.GetStringAsync(ReleaseInfoUrl);
+            var json = await client.GetStringAsync(_releaseInfoUrl);
 
             if (string.IsNullOrEmpty(json))
             {

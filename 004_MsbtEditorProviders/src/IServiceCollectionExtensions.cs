@@ -24,6 +24,7 @@ public static class IServiceCollectionExtensions
         services.AddProvider<MsbpFileDataProvider>();
         services.AddProvider<BymlFileDataProvider>();
         services.AddProvider<NLTextFileDataProvider>();
+        services.AddProvider<BtxtFileDataProvider>();
         services.AddProvider<ImageFileDataProvider>();
         services.AddProvider<AudioFileDataProvider>();
         services.AddProvider<BcsvFileDataProvider>();

@@ -1,9 +1,11 @@
-namespace MsbtEditor.Core;
+using MsbtEditor.Core;
+
+namespace MsbtEditor.App;
 
 /// <summary>
 /// Checks for, downloads and installs application updates.
 /// </summary>
-public interface IUpdateService
+internal interface IUpdateService
 {
     /// <summary>
     /// The updater's state.
@@ -14,6 +16,11 @@ public interface IUpdateService
     /// Download progress in percent.
     /// </summary>
     int Progress { get; }
+
+    /// <summary>
+    /// The release found by the last check; null before a check or after a failed one.
+    /// </summary>
+    UpdateInfo? UpdateInfo { get; }
 
     /// <summary>
     /// Raised when State changes.

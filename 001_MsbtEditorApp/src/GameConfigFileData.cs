@@ -63,8 +63,8 @@ internal sealed class GameConfigFileData : FileData
 
             // Validation runs before the writer is created, so a validator exception ends the save
             // before any text is written or the caller is notified.
-            await using var writer = new StreamWriter(stream);
-            await writer.WriteAsync(content);
+            await using (var writer = new StreamWriter(stream))
+                await writer.WriteAsync(content);
 
             // Notify caller that the file was written
             _afterWrite(config);

@@ -7,12 +7,12 @@ namespace MsbtEditor.App;
 /// </summary>
 internal sealed class GameConfigService : IGameConfigService, IDisposable
 {
-    private readonly GameConfigStore _store;
+    private readonly IGameConfigStore _store;
     private readonly ISettingsProvider<GameConfigSettings> _settings;
 
     public GameConfigService(IGameConfigStore store, ISettingsProvider<GameConfigSettings> settings, ILogger<GameConfigService> logger)
     {
-        _store = (GameConfigStore)store;
+        _store = store;
         _settings = settings;
 
         CurrentEntry = _store.Entries.FirstOrDefault(entry => entry.Id == settings.CurrentValue.LastConfig) ?? _store.Default;

@@ -6,6 +6,31 @@ namespace MsbtEditor.Core;
 public interface IGameConfigStore
 {
     /// <summary>
+    /// The built-in read-only config; its id is empty.
+    /// </summary>
+    IGameConfigEntry Default { get; }
+
+    /// <summary>
+    /// The default followed by the downloaded configs.
+    /// </summary>
+    IReadOnlyList<IGameConfigEntry> Entries { get; }
+
+    /// <summary>
+    /// Raised when a config was downloaded or deleted.
+    /// </summary>
+    event EventHandler? EntriesChanged;
+
+    /// <summary>
+    /// Raised when a config's file was saved from the editor or updated.
+    /// </summary>
+    event EventHandler<IGameConfigEntry>? EntryWritten;
+
+    /// <summary>
+    /// Reads the entry's config and those it inherits from, merged parent first and validated.
+    /// </summary>
+    GameConfig Build(IGameConfigEntry entry, string? content = null);
+
+    /// <summary>
     /// Lists the remote configs.
     /// </summary>
     Task<IEnumerable<IRemoteGameConfigEntry>> FetchRemote();

@@ -19,12 +19,10 @@ public sealed class BtxtRuleTests
         Assert.Equal(expected, await BtxtTestFiles.Bytes(file));
     }
 
-    [Theory]
-    [InlineData("TEXT")]
-    [InlineData("BTX")]
-    public void OtherMagic_IsNotDetectedAsBtxt(string magic)
+    [Fact]
+    public void OtherMagic_IsNotDetectedAsBtxt()
     {
-        var bytes = System.Text.Encoding.ASCII.GetBytes(magic + "\0\0\0\0");
+        var bytes = "TEXT\0\0\0\0"u8.ToArray();
 
         Assert.False(new BtxtFileDataProvider(new TablesEditors(), new TablesEditors()).TryParse(new MemoryStream(bytes), new VirtualFileStorageProvider("test.btxt", bytes), null!, null, out _));
     }

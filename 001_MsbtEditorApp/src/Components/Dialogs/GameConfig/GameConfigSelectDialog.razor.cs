@@ -16,9 +16,7 @@ public class GameConfigSelectDialog : DialogBase, IDisposable
     private IDialogService DialogService { get; set; } = null!;
 
     [Inject]
-    private IGameConfigStore GameConfigStore { get; set; } = null!;
-
-    private GameConfigStore Store => (GameConfigStore)GameConfigStore;
+    private IGameConfigStore Store { get; set; } = null!;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {

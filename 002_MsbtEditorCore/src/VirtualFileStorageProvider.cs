@@ -61,8 +61,13 @@ public sealed class VirtualFileStorageProvider : IStorageProvider
         {
             // The old buffer is disposed only at the swap, so it stays intact while the write is
             // in progress.
-            _data.Dispose();
-            _data = stream;
+            // An empty buffer means nothing was written (a failed save): the old content stays,
+            // as FileStorageProvider keeps its file.
+            if (stream.Length > 0)
+            {
+                _data.Dispose();
+                _data = stream;
+            }
             _lock.Release();
         }, true);
     }

@@ -20,3 +20,18 @@ public class WrappedStreamTests
         Assert.Equal(leaveOpen, inner.CanRead);
     }
 }
+
+public class VirtualFileStorageProviderTests
+{
+    [Fact]
+    public void FailedWrite_KeepsTheOldContent()
+    {
+        var storage = new VirtualFileStorageProvider("a.bin", [1, 2, 3]);
+
+        // A save that throws before writing disposes an empty write stream.
+        storage.GetWriteStream().Dispose();
+
+        using var read = storage.GetReadStream();
+        Assert.Equal(3, read.Length);
+    }
+}

@@ -18,7 +18,8 @@ namespace MsbtEditor.Editors
     /// <param name="editorOptions">Options for this editor.</param>
     internal sealed class TextEditorFactory<T>(TextEditorOptions<T> editorOptions, 
                                                IJsRuntimeProvider runtimeProvider,
-                                               TextEditorModelCache modelCache) : IEditorFactory 
+                                               TextEditorModelCache modelCache,
+                                               Task monacoReady) : IEditorFactory 
         where T : FileData
     {
         private readonly ListDictionary<FileData, ITextEditorData> _editorCache = new();
@@ -44,6 +45,8 @@ namespace MsbtEditor.Editors
             {
                 var content     = editorOptions.Factory((T)file);
                 var contentText = await content.Load();
+                // A file opened at start can come before Monaco has loaded in the page.
+                await monacoReady;
                 // The GUID keeps model names unique when two files share a name.
                 var model = await Global.CreateModel(
                     runtimeProvider.Runtime,

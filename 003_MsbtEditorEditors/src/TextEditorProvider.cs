@@ -54,7 +54,7 @@ internal sealed class TextEditorProvider : ITextEditorProvider
     /// <inheritdoc />
     public void Register<T>(TextEditorOptions<T> options) where T : FileData
     {
-        _factories.Add(typeof(T), new TextEditorFactory<T>(options, _runtimeProvider, _modelCache));
+        _factories.Add(typeof(T), new TextEditorFactory<T>(options, _runtimeProvider, _modelCache, _ready));
         _ = RegisterLanguage(options);
     }
 

@@ -217,7 +217,7 @@ public sealed class MsbtAppJobTests : IDisposable
     /// <summary>
     /// Keeps the text of the editor models that the Monaco script would hold.
     /// </summary>
-    private sealed class MonacoRuntime : IJsRuntimeProvider, IJSRuntime
+    private sealed class MonacoRuntime : IJsRuntimeProvider, IJSRuntime, IJSObjectReference
     {
         private readonly Dictionary<string, string> _models = [];
 
@@ -227,6 +227,8 @@ public sealed class MsbtAppJobTests : IDisposable
         {
             switch (identifier)
             {
+                case "import":
+                    return ValueTask.FromResult((TValue)(object)this);
                 case "blazorMonaco.editor.createModel":
                     _models[(string)args![2]!] = (string)args[0]!;
                     return ValueTask.FromResult((TValue)(object)new TextModel { Id = (string)args[2]!, Uri = (string)args[2]! });
@@ -241,5 +243,7 @@ public sealed class MsbtAppJobTests : IDisposable
 
         public ValueTask<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, object?[]? args)
             => InvokeAsync<TValue>(identifier, args);
+
+        public ValueTask DisposeAsync() => ValueTask.CompletedTask;
     }
 }

@@ -92,6 +92,9 @@ public abstract class FileData : IDisposable
     public virtual Task Save()
     {
         IsModified = false;
+        // A folder writes nothing of its own: it is saved once none of its children is modified.
+        for (var folder = Parent as FolderFileData; folder is { IsModified: true } && !folder.Children.Any(c => c.IsModified); folder = folder.Parent as FolderFileData)
+            folder.IsModified = false;
         return Task.CompletedTask;
     }
 
@@ -152,7 +155,8 @@ public abstract class FileData : IDisposable
     protected async Task<T> Read<T>(Func<Stream, Task<T>> reader, bool raw)
     {
         await using var stream = GetProvider(raw).GetReadStream();
-        return await reader(stream);
+        // Disposes on the reader's thread: the file's lock must not wait for a busy UI thread.
+        return await reader(stream).ConfigureAwait(false);
     }
 
     /// <summary>

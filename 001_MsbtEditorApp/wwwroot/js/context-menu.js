@@ -14,7 +14,7 @@ export async function show(menu, reference, position, useReference, provider) {
     const atPointer = !useReference && pointer !== null;
     const anchor = atPointer ? { getBoundingClientRect: () => pointer } : reference;
     const placement = atPointer || position !== 1 ? "bottom-start" : "right-start";
-    const middleware = [flip(), shift({ padding: 4 })];
+    const middleware = [flip(), shift({ padding: 4, crossAxis: true })];
     if (!atPointer && position === 2) middleware.unshift(offset(({ rects }) => -rects.reference.height));
     const { x, y } = await computePosition(anchor, menu, { placement, strategy: "fixed", middleware });
     Object.assign(menu.style, { left: `${x}px`, top: `${y}px`, visibility: "visible" });

@@ -112,6 +112,24 @@ public class ContainerFileDataTests
     }
 
     [Fact]
+    public async Task SavingTheLastModifiedChild_ClearsItsFolders()
+    {
+        using var paths = new TempPathProvider();
+        var a = new TestLeafFile(new VirtualFileStorageProvider("a", [1]));
+        var b = new TestLeafFile(new VirtualFileStorageProvider("b", [2]));
+        using var inner = new FolderFileData([a, b], paths, paths.AppRoot);
+        using var outer = new FolderFileData([inner], paths, paths.AppRoot);
+        a.IsModified = b.IsModified = true;
+
+        await a.Save();
+        Assert.True(outer.IsModified);
+        await b.Save();
+
+        Assert.False(inner.IsModified);
+        Assert.False(outer.IsModified);
+    }
+
+    [Fact]
     public async Task ReadWrite_RawBypassesCompression()
     {
         var stored = new MemoryStream();

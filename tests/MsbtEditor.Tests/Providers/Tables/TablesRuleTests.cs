@@ -1,3 +1,6 @@
+using MsbtEditor.Core;
+using MsbtEditor.Providers;
+
 namespace MsbtEditor.Tests.Providers.Tables;
 
 public sealed class TablesRuleTests
@@ -39,5 +42,32 @@ public sealed class TablesRuleTests
         await content.Save("--- 0 ---\nA\n--- 1 ---\nBC\n");
 
         Assert.Equal(TablesTestFiles.NLText(padding, "A", "BC"), await TablesTestFiles.Bytes(file));
+    }
+
+    [Fact]
+    public void NLTextOpenedTwiceOnTheUiThread_SecondOpenIsNotBlockedForeverByTheFirst()
+    {
+        var path = Path.Combine(Directory.CreateTempSubdirectory("tables").FullName, "test.nltxt");
+        File.WriteAllBytes(path, TablesTestFiles.NLText(1, "Hello"));
+        var file = new NLTextFileData(new FileStorageProvider(path), null!);
+        var previous = SynchronizationContext.Current;
+        // A UI context whose queue is not run while its thread is busy, as a click that opens the file again.
+        SynchronizationContext.SetSynchronizationContext(new HeldContext());
+        try
+        {
+            _ = file.LoadModel();
+            Assert.True(Task.Run(file.LoadModel).Wait(TimeSpan.FromSeconds(5)));
+        }
+        finally
+        {
+            SynchronizationContext.SetSynchronizationContext(previous);
+        }
+    }
+
+    private sealed class HeldContext : SynchronizationContext
+    {
+        public override void Post(SendOrPostCallback d, object? state)
+        {
+        }
     }
 }

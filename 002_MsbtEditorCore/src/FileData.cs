@@ -220,9 +220,19 @@ public abstract class FileData : IDisposable
 
     private IStorageProvider GetProvider(bool raw) => raw ? _rawProvider : _storageProvider;
 
+    /// <summary>
+    /// A write inside an archive leaves the archive to be saved; folders alone have nothing left
+    /// to write.
+    /// </summary>
     private void MarkParentModified()
     {
-        if (Parent != null)
-            Parent.IsModified = true;
+        for (var container = Parent; container != null; container = container.Parent)
+        {
+            if (container is not FolderFileData)
+            {
+                Parent!.IsModified = true;
+                return;
+            }
+        }
     }
 }

@@ -167,14 +167,14 @@ namespace MsbtEditor.Providers
                         Label = tag.Name,
                         Documentation = tag.Description,
                         InsertText = sb.ToString(),
-                        Type = TextEditorCompletionItemType.Text
+                        Type = TextEditorCompletionItemType.Keyword
                     });
                     data.ClosingTags.Add(new()
                     {
                         Label = tag.Name,
                         Documentation = tag.Description,
                         InsertText = close,
-                        Type = TextEditorCompletionItemType.Text
+                        Type = TextEditorCompletionItemType.Keyword
                     });
                 }
 

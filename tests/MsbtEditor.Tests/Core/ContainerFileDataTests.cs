@@ -130,6 +130,23 @@ public class ContainerFileDataTests
     }
 
     [Fact]
+    public async Task Write_LeavesAnArchiveToSave_NotAFolderOnDisk()
+    {
+        using var paths = new TempPathProvider();
+        var a = new TestLeafFile(new VirtualFileStorageProvider("a", [1]));
+        using var folder = new FolderFileData([a], paths, paths.AppRoot);
+        var b = new TestLeafFile(new VirtualFileStorageProvider("b", [1]));
+        using var archive = new PackContainer(paths, new VirtualFileStorageProvider("p", []), [new FolderFileData([b], paths, paths.AppRoot)], []);
+        await archive.Init();
+
+        await a.Write(new MemoryStream([2]), false);
+        await b.Write(new MemoryStream([2]), false);
+
+        Assert.False(folder.IsModified);
+        Assert.True(archive.IsModified);
+    }
+
+    [Fact]
     public async Task ReadWrite_RawBypassesCompression()
     {
         var stored = new MemoryStream();

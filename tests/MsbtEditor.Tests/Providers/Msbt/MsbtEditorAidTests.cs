@@ -24,6 +24,8 @@ public class MsbtEditorAidTests : BunitContext
 
         Assert.Equal(["color", "size", "icon"], tags.Select(t => t.Label));
         Assert.Equal("size:${1:big} percent=\"${2:0}\"", tags.ElementAt(1).InsertText);
+        // The text editor hides Text items (Suggest.ShowWords = false), so tags must be of another kind.
+        Assert.DoesNotContain(tags, t => t.Type == TextEditorCompletionItemType.Text);
         Assert.Equal(["pos", "label", "scale", "mask"], arguments.Select(a => a.Label));
     }
 

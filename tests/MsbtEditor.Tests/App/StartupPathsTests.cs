@@ -76,13 +76,13 @@ public sealed class StartupPathsTests
     /// </summary>
     private sealed class GatedJsRuntime : IJSRuntime, IJSObjectReference, IJsRuntimeProvider
     {
-        public List<string> Calls { get; } = [];
+        public System.Collections.Concurrent.ConcurrentQueue<string> Calls { get; } = new();
         public TaskCompletionSource MonacoReady { get; } = new(TaskCreationOptions.RunContinuationsAsynchronously);
         public IJSRuntime Runtime => this;
 
         public async ValueTask<TValue> InvokeAsync<TValue>(string identifier, object?[]? args)
         {
-            Calls.Add(identifier);
+            Calls.Enqueue(identifier);
             if (identifier == "whenMonacoReady")
                 await MonacoReady.Task;
             object? result = typeof(TValue) == typeof(BlazorMonaco.Editor.TextModel) ? new BlazorMonaco.Editor.TextModel { Id = "m" }

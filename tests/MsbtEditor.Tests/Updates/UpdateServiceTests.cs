@@ -99,8 +99,11 @@ public sealed class UpdateServiceTests : BunitContext
 
         dialog.WaitForElement(".update-actions button").Click();
 
-        var call = Assert.Single(((Stub<ISystemInteropService>)(object)_shell).Calls);
-        Assert.Equal(("OpenExternalUrl", "https://gitlab.com/example-dev/msbt-editor/-/releases/v1.1.0"), (call.Name, call.Args![0]));
+        dialog.WaitForAssertion(() =>
+        {
+            var call = Assert.Single(((Stub<ISystemInteropService>)(object)_shell).Calls);
+            Assert.Equal(("OpenExternalUrl", "https://gitlab.com/example-dev/msbt-editor/-/releases/v1.1.0"), (call.Name, call.Args![0]));
+        });
     }
 
     /// <remarks>The app's own version is 1.0.0.</remarks>

@@ -5,5 +5,8 @@ namespace MsbtEditor.Core;
 /// </summary>
 public enum ColorVariant
 {
+    /// <summary>
+    /// The main colour scheme.
+    /// </summary>
     Primary
 }

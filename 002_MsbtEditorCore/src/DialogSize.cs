@@ -5,7 +5,16 @@ namespace MsbtEditor.Core;
 /// </summary>
 public enum DialogSize
 {
+    /// <summary>
+    /// A narrow dialog.
+    /// </summary>
     Small,
+    /// <summary>
+    /// A dialog of medium width.
+    /// </summary>
     Medium,
+    /// <summary>
+    /// A wide dialog.
+    /// </summary>
     Large
 }

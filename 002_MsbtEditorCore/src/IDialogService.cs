@@ -109,8 +109,5 @@ public static class IDialogServiceExtensions
 
     // One button per flag, in declaration order.
     private static DialogButtonData[] ToButtons(DialogButtons buttons)
-        => Enum.GetValues<DialogButtons>()
-            .Where(b => b != DialogButtons.None && (b & (b - 1)) == 0 && buttons.HasFlag(b))
-            .Select(b => new DialogButtonData(b))
-            .ToArray();
+        => buttons.GetButtons().Select(b => new DialogButtonData(b)).ToArray();
 }

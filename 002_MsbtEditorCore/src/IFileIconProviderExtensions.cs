@@ -2,6 +2,9 @@ using AeonSake.Blazor.Icons.Lucide;
 
 namespace MsbtEditor.Core;
 
+/// <summary>
+/// Shorthands for registering file icons.
+/// </summary>
 public static class IFileIconProviderExtensions
 {
     /// <summary>

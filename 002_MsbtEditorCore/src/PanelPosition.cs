@@ -5,6 +5,12 @@ namespace MsbtEditor.Core;
 /// </summary>
 public enum PanelPosition
 {
+    /// <summary>
+    /// The left panel.
+    /// </summary>
     Left,
+    /// <summary>
+    /// The right panel.
+    /// </summary>
     Right
 }

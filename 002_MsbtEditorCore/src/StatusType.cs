@@ -5,7 +5,16 @@ namespace MsbtEditor.Core;
 /// </summary>
 public enum StatusType
 {
+    /// <summary>
+    /// A success.
+    /// </summary>
     Success,
+    /// <summary>
+    /// A warning.
+    /// </summary>
     Warning,
+    /// <summary>
+    /// An error.
+    /// </summary>
     Error
 }

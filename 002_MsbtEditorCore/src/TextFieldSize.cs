@@ -5,7 +5,16 @@ namespace MsbtEditor.Core;
 /// </summary>
 public enum TextFieldSize
 {
+    /// <summary>
+    /// A narrow field.
+    /// </summary>
     Small,
+    /// <summary>
+    /// A field of medium width.
+    /// </summary>
     Medium,
+    /// <summary>
+    /// A field filling the row.
+    /// </summary>
     Fill
 }

@@ -1,5 +1,4 @@
 using System.Diagnostics.CodeAnalysis;
-using System.IO;
 using AeonSake.BinaryTools.Streams;
 using AeonSake.Blazor.Icons.Lucide;
 using MsbtEditor.Core;

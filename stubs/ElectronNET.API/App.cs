@@ -1,5 +1,5 @@
 // Stand-in for ElectronNET.API's App, Menu and Dock: the lifetime maps to the web host's; menus
-// have no native bar to go to, so they are only kept.
+// have no native bar to go to, so setting one does nothing.
 using ElectronNET.API.Entities;
 using Microsoft.Extensions.Hosting;
 
@@ -25,19 +25,13 @@ public sealed class App
 /// <summary>The application menu.</summary>
 public sealed class Menu
 {
-    /// <summary>The menu last set.</summary>
-    public MenuItem[] Items { get; private set; } = [];
-
     /// <summary>Sets the application menu.</summary>
-    public void SetApplicationMenu(MenuItem[] items) => Items = items;
+    public void SetApplicationMenu(MenuItem[] items) { }
 }
 
 /// <summary>The macOS dock.</summary>
 public sealed class Dock
 {
-    /// <summary>The dock menu last set.</summary>
-    public MenuItem[] Items { get; private set; } = [];
-
     /// <summary>Sets the dock menu.</summary>
-    public void SetMenu(MenuItem[] items) => Items = items;
+    public void SetMenu(MenuItem[] items) { }
 }

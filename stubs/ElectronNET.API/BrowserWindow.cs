@@ -1,4 +1,4 @@
-// Stand-in for ElectronNET.API's BrowserWindow and WebContents: they record what is asked of them.
+// Stand-in for ElectronNET.API's BrowserWindow and WebContents: the browser page shows itself, so they keep only the title.
 namespace ElectronNET.API;
 
 /// <summary>A window showing the app.</summary>
@@ -14,9 +14,6 @@ public sealed class BrowserWindow
 
     /// <summary>The window's title.</summary>
     public string? Title { get; private set; }
-
-    /// <summary>Whether the window is shown.</summary>
-    public bool IsVisible { get; private set; }
 
     /// <summary>The page shown in the window.</summary>
     public WebContents WebContents { get; } = new();
@@ -34,14 +31,14 @@ public sealed class BrowserWindow
     /// <summary>Raised after the window has closed.</summary>
     public event Action? OnClosed;
 
-    /// <summary>Shows the window.</summary>
-    public void Show() => IsVisible = true;
+    /// <summary>Shows the window; the browser shows the page, so nothing happens.</summary>
+    public void Show() { }
 
-    /// <summary>Maximizes and shows the window.</summary>
-    public void Maximize() => IsVisible = true;
+    /// <summary>Maximizes the window; the browser sizes the page, so nothing happens.</summary>
+    public void Maximize() { }
 
-    /// <summary>Hides the window.</summary>
-    public void Hide() => IsVisible = false;
+    /// <summary>Hides the window; the browser shows the page, so nothing happens.</summary>
+    public void Hide() { }
 
     /// <summary>Focuses the window; the browser owns focus, so nothing happens.</summary>
     public void Focus() { }
@@ -61,15 +58,9 @@ public sealed class BrowserWindow
 /// <summary>The page of a window.</summary>
 public sealed class WebContents
 {
-    /// <summary>The last zoom factor set.</summary>
-    public double ZoomFactor { get; private set; } = 1;
+    /// <summary>Sets the page's zoom factor; the browser keeps its own zoom, so nothing happens.</summary>
+    public void SetZoomFactor(double factor) { }
 
-    /// <summary>Whether the developer tools were asked for.</summary>
-    public bool DevToolsOpened { get; private set; }
-
-    /// <summary>Sets the page's zoom factor.</summary>
-    public void SetZoomFactor(double factor) => ZoomFactor = factor;
-
-    /// <summary>Opens the developer tools.</summary>
-    public void OpenDevTools() => DevToolsOpened = true;
+    /// <summary>Opens the developer tools; the browser opens its own, so nothing happens.</summary>
+    public void OpenDevTools() { }
 }

@@ -20,7 +20,7 @@ public sealed class Dialog
         {
             lock (_console)
             {
-                Console.WriteLine($"{options.Title ?? "Open"}{filters}: enter {ask}; an empty first line cancels.");
+                Console.WriteLine($"Open{filters}: enter {ask}; an empty first line cancels.");
                 var paths = new List<string>();
                 while (Console.ReadLine() is { Length: > 0 } line)
                 {
@@ -39,7 +39,7 @@ public sealed class Dialog
         {
             lock (_console)
             {
-                Console.WriteLine($"{options.Title ?? "Save"}: enter the path to save to (suggested: {options.DefaultPath}); an empty line cancels.");
+                Console.WriteLine($"Save: enter the path to save to (suggested: {options.DefaultPath}); an empty line cancels.");
                 return Console.ReadLine() ?? string.Empty;
             }
         });

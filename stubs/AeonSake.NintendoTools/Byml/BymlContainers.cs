@@ -1,5 +1,4 @@
 // Stand-in for AeonSake.NintendoTools.FileFormats.Byml (no registry serves it): the container nodes.
-using System.Collections;
 
 namespace AeonSake.NintendoTools.FileFormats.Byml;
 

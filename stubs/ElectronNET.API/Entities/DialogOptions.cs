@@ -4,8 +4,6 @@ namespace ElectronNET.API.Entities;
 /// <summary>Options of an open dialog.</summary>
 public sealed class OpenDialogOptions
 {
-    public string? Title { get; set; }
-    public string? DefaultPath { get; set; }
     public FileFilter[] Filters { get; set; } = [];
     public OpenDialogProperty[] Properties { get; set; } = [OpenDialogProperty.openFile];
 }
@@ -21,9 +19,7 @@ public enum OpenDialogProperty
 /// <summary>Options of a save dialog.</summary>
 public sealed class SaveDialogOptions
 {
-    public string? Title { get; set; }
     public string? DefaultPath { get; set; }
-    public FileFilter[] Filters { get; set; } = [];
 }
 
 /// <summary>A named set of file extensions (without dots; "*" for all).</summary>

@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
 using Microsoft.JSInterop;
-using MsbtEditor.App.Components;
 using MsbtEditor.App.Components.Layout;
 using MsbtEditor.App.Components.Utils;
 using MsbtEditor.Core;

@@ -15,7 +15,7 @@ public sealed class CompressionJobTests : IDisposable
 
     public CompressionJobTests()
     {
-        var images = new ImageFileDataProvider(_env.Paths, CallRecorder.Create<IFileIconProvider>(), CallRecorder.Create<IMediaViewerProvider>());
+        var images = new ImageFileDataProvider(_env.Paths, Fake<IFileIconProvider>.Create(), Fake<IMediaViewerProvider>.Create());
         _factory = new FileDataFactory([images, .. _env.Providers], new SystemFileDataProvider());
     }
 

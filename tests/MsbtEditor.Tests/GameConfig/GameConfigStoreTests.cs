@@ -1,10 +1,8 @@
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using Microsoft.Extensions.DependencyInjection;
 using MsbtEditor.App;
 using MsbtEditor.Core;
 using MsbtEditor.Providers;
+using MsbtEditor.Tests.App;
 
 namespace MsbtEditor.Tests.GameConfig;
 
@@ -14,10 +12,9 @@ namespace MsbtEditor.Tests.GameConfig;
 /// </summary>
 public sealed class GameConfigStoreTests : IDisposable
 {
-    private readonly string _dataFolder = Directory.CreateTempSubdirectory().FullName;
+    private readonly TestFilePathProvider _paths = new();
     private readonly Dictionary<string, string> _files;
-    private readonly HttpListener _listener = new();
-    private readonly string _indexUrl;
+    private readonly LocalServer _server;
     private ServiceProvider _provider;
 
     public GameConfigStoreTests()
@@ -26,16 +23,9 @@ public sealed class GameConfigStoreTests : IDisposable
         _files = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "gameconfig-server"))
             .ToDictionary(file => Path.GetFileName(file), File.ReadAllText);
 
-        var tcp = new TcpListener(IPAddress.Loopback, 0);
-        tcp.Start();
-        var port = ((IPEndPoint)tcp.LocalEndpoint).Port;
-        tcp.Stop();
-        _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-        _listener.Start();
-        _ = Serve();
-        _indexUrl = $"http://127.0.0.1:{port}/gcf-index.json";
+        _server = new LocalServer(path => _files.GetValueOrDefault(path));
 
-        File.WriteAllText(Path.Combine(_dataFolder, "settings.json"), """{"GameConfig":{"CheckOnStart":false}}""");
+        File.WriteAllText(Path.Combine(_paths.DataFolder, "settings.json"), """{"GameConfig":{"CheckOnStart":false}}""");
         _provider = Start();
     }
 
@@ -159,7 +149,7 @@ public sealed class GameConfigStoreTests : IDisposable
         var entry = await Download("example-base");
         await Service.Load(entry);
         var config = Service.CurrentConfig;
-        File.WriteAllText(Path.Combine(_dataFolder, "GameConfigs", "default", "example-base.yaml"), yaml);
+        File.WriteAllText(Path.Combine(_paths.DataFolder, "GameConfigs", "default", "example-base.yaml"), yaml);
 
         await Assert.ThrowsAnyAsync<Exception>(() => Service.Load(entry));
         Assert.Same(config, Service.CurrentConfig);
@@ -177,8 +167,8 @@ public sealed class GameConfigStoreTests : IDisposable
     public void Dispose()
     {
         _provider.Dispose();
-        _listener.Close();
-        Directory.Delete(_dataFolder, true);
+        _server.Dispose();
+        Directory.Delete(_paths.DataFolder, true);
     }
 
     private async Task<IGameConfigEntry> Download(string id)
@@ -199,12 +189,12 @@ public sealed class GameConfigStoreTests : IDisposable
         services.AddLogging();
         services.AddHttpClient();
         services.AddProviders();
-        services.AddSingleton<IFilePathProvider>(new TestFilePathProvider(_dataFolder));
+        services.AddSingleton<IFilePathProvider>(_paths);
         services.AddSingleton<ISettingsService, SettingsService>();
         services.AddSettings<GameConfigSettings>("GameConfig");
         services.AddSingleton<IGameConfigSerializer, GameConfigSerializer>();
         services.AddSingleton<IRemoteGameConfigSource>(provider => new IndexGameConfigSource(
-            provider.GetRequiredService<IHttpClientFactory>(), _indexUrl, "default"));
+            provider.GetRequiredService<IHttpClientFactory>(), _server.Url + "gcf-index.json", "default"));
         services.AddSingleton<IGameConfigStore, GameConfigStore>();
         services.AddScoped<IGameConfigService, GameConfigService>();
         services.AddConfigConverter<GameConfigYamlConverter>();
@@ -215,27 +205,4 @@ public sealed class GameConfigStoreTests : IDisposable
         return services.BuildServiceProvider();
     }
 
-    private async Task Serve()
-    {
-        try
-        {
-            while (_listener.IsListening)
-            {
-                var context = await _listener.GetContextAsync();
-                var found = _files.TryGetValue(context.Request.Url!.AbsolutePath.TrimStart('/'), out var text);
-                context.Response.StatusCode = found ? 200 : 404;
-                await context.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes(text ?? string.Empty));
-                context.Response.Close();
-            }
-        }
-        catch (Exception) when (!_listener.IsListening)
-        {
-            // Closing the listener ends the loop.
-        }
-    }
-
-    private sealed class TestFilePathProvider(string dataFolder) : FilePathProvider
-    {
-        public override string DataFolder => dataFolder;
-    }
 }

@@ -1,7 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
-using System.Text;
 using Bunit;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -21,7 +17,7 @@ public sealed class UpdateServiceTests : BunitContext
            "description": "Adds `Find` and fixes [saving](#12).\n\nFull changelog", "commit": { "id": "4b1e6a0c" } }]
         """;
 
-    private readonly ISystemInteropService _shell = Stub<ISystemInteropService>.Create();
+    private readonly ISystemInteropService _shell = Fake<ISystemInteropService>.Create();
 
     public UpdateServiceTests()
     {
@@ -35,7 +31,7 @@ public sealed class UpdateServiceTests : BunitContext
     [Fact]
     public void CheckForUpdate_ShowsTheNewerReleaseFromTheServer_AsManualDownload()
     {
-        using var server = new ReleaseServer(NewerRelease);
+        using var server = new LocalServer(_ => NewerRelease);
         Services.AddSingleton<IUpdateService>(CreateService(server.Url));
 
         var dialog = Render<UpdateDialog>();
@@ -50,15 +46,15 @@ public sealed class UpdateServiceTests : BunitContext
     [Fact]
     public async Task StatusBar_SaysUpdateAvailable_AndOpensTheDialog()
     {
-        using var server = new ReleaseServer(NewerRelease);
+        using var server = new LocalServer(_ => NewerRelease);
         var service = CreateService(server.Url);
         await service.Check();
         Services.AddSingleton<IUpdateService>(service);
-        Services.AddSingleton(Stub<IContextMenuService>.Create());
-        Services.AddSingleton(Stub<IGameConfigService>.Create());
-        Services.AddSingleton(Stub<IBrowserContextService>.Create());
-        Services.AddSingleton(Stub<IStatusService>.Create());
-        Services.AddSingleton(Stub<IAppStateService>.Create());
+        Services.AddSingleton(Fake<IContextMenuService>.Create());
+        Services.AddSingleton(Fake<IGameConfigService>.Create());
+        Services.AddSingleton(Fake<IBrowserContextService>.Create());
+        Services.AddSingleton(Fake<IStatusService>.Create());
+        Services.AddSingleton(Fake<IAppStateService>.Create());
         var provider = Render<DialogProvider>();
 
         var item = Render<StatusBar>().FindAll("button").Single(b => b.TextContent.Contains("Update available"));
@@ -70,7 +66,7 @@ public sealed class UpdateServiceTests : BunitContext
     [Fact]
     public void CheckForUpdate_WithTheServerStopped_ShowsTheFailure()
     {
-        Services.AddSingleton<IUpdateService>(CreateService($"http://127.0.0.1:{FreePort()}/"));
+        Services.AddSingleton<IUpdateService>(CreateService($"http://127.0.0.1:{LocalServer.FreePort()}/"));
 
         var dialog = Render<UpdateDialog>();
 
@@ -81,7 +77,7 @@ public sealed class UpdateServiceTests : BunitContext
     [Fact]
     public async Task CheckOnStart_RunsTheCheckWhenTheServiceStarts()
     {
-        using var server = new ReleaseServer(NewerRelease);
+        using var server = new LocalServer(_ => NewerRelease);
 
         var service = CreateService(server.Url, checkOnStart: true);
 
@@ -93,7 +89,7 @@ public sealed class UpdateServiceTests : BunitContext
     [Fact]
     public void ReleasePage_HandsTheReleaseLinkToTheShell()
     {
-        using var server = new ReleaseServer(NewerRelease);
+        using var server = new LocalServer(_ => NewerRelease);
         Services.AddSingleton<IUpdateService>(CreateService(server.Url));
         var dialog = Render<UpdateDialog>();
 
@@ -101,8 +97,8 @@ public sealed class UpdateServiceTests : BunitContext
 
         dialog.WaitForAssertion(() =>
         {
-            var call = Assert.Single(((Stub<ISystemInteropService>)(object)_shell).Calls);
-            Assert.Equal(("OpenExternalUrl", "https://gitlab.com/example-dev/msbt-editor/-/releases/v1.1.0"), (call.Name, call.Args![0]));
+            var call = Assert.Single(((Fake<ISystemInteropService>)(object)_shell).Calls);
+            Assert.Equal(("OpenExternalUrl", "https://gitlab.com/example-dev/msbt-editor/-/releases/v1.1.0"), (call.Method.Name, call.Args![0]));
         });
     }
 
@@ -115,7 +111,7 @@ public sealed class UpdateServiceTests : BunitContext
     public async Task Check_OffersOnlyTheNewestTagNewerThanTheApp(string tags, UpdateState state, string version)
     {
         var releases = tags.Split(',').Select(t => $$"""{ "name": "{{t}}", "tag_name": "{{t}}", "description": "" }""");
-        using var server = new ReleaseServer($"[{string.Join(',', releases)}]");
+        using var server = new LocalServer(_ => $"[{string.Join(',', releases)}]");
         var service = CreateService(server.Url);
 
         await service.Check();
@@ -131,45 +127,6 @@ public sealed class UpdateServiceTests : BunitContext
                 ["UpdateReleaseInfoUrl"] = url + "releases", ["UpdateFeedUrl"] = url
             }).Build());
 
-    private static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
-    }
-
-    /// <summary>
-    /// Answers every request on a local port with the given release list.
-    /// </summary>
-    private sealed class ReleaseServer : IDisposable
-    {
-        private readonly HttpListener _listener = new();
-
-        public ReleaseServer(string json)
-        {
-            Url = $"http://127.0.0.1:{FreePort()}/";
-            _listener.Prefixes.Add(Url);
-            _listener.Start();
-            _ = Serve(Encoding.UTF8.GetBytes(json));
-        }
-
-        public string Url { get; }
-
-        private async Task Serve(byte[] body)
-        {
-            while (_listener.IsListening)
-            {
-                var context = await _listener.GetContextAsync();
-                await context.Response.OutputStream.WriteAsync(body);
-                context.Response.Close();
-            }
-        }
-
-        public void Dispose() => _listener.Close();
-    }
-
     private sealed class ClientFactory : IHttpClientFactory
     {
         public HttpClient CreateClient(string name) => new();
@@ -184,26 +141,5 @@ public sealed class UpdateServiceTests : BunitContext
         public void Update(Action<UpdateSettings> updateAction) => updateAction(CurrentValue);
 
         public void Dispose() { }
-    }
-
-    /// <summary>
-    /// Records calls; returns completed tasks, stubs for interfaces and defaults otherwise.
-    /// </summary>
-    public class Stub<T> : DispatchProxy where T : class
-    {
-        public List<(string Name, object?[]? Args)> Calls { get; } = [];
-
-        public static T Create() => DispatchProxy.Create<T, Stub<T>>();
-
-        protected override object? Invoke(MethodInfo? method, object?[]? args)
-        {
-            Calls.Add((method!.Name, args));
-            var type = method.ReturnType;
-            if (type == typeof(Task))
-                return Task.CompletedTask;
-            if (type.IsInterface)
-                return typeof(Stub<>).MakeGenericType(type).GetMethod(nameof(Create))!.Invoke(null, null);
-            return type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
-        }
     }
 }

@@ -1,7 +1,5 @@
 using Bunit;
-using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging.Abstractions;
 using MsbtEditor.App;
 using MsbtEditor.App.Components.ContextMenu;
 using MsbtEditor.App.Components.Dialogs;
@@ -17,7 +15,7 @@ public sealed class ShellComponentTests : BunitContext
     {
         JSInterop.Mode = JSRuntimeMode.Loose;
         Services.AddLogging();
-        Services.AddSingleton(WindowClosingTests.Fake<ISystemInteropService>.Create());
+        Services.AddSingleton(Fake<ISystemInteropService>.Create());
         Services.AddScoped<IDialogStore, DialogStore>();
         Services.AddScoped<IDialogService, DialogService>();
     }

@@ -1,4 +1,3 @@
-using AeonSake.NintendoTools.FileFormats;
 using MsbtEditor.Core;
 using MsbtEditor.Providers;
 using MsbtEditor.Providers.Components.Dialogs;
@@ -74,13 +73,13 @@ public class ArchiveJobTests
     {
         using var env = new ArchiveEnvironment();
         var archive = env.Open(kind);
-        var (_, args) = ((CallRecorder)(object)env.Actions).Calls.Single(call => call.Method.GetGenericArguments()[0] == archive.GetType());
+        var (_, args) = ((Fake<IFileBrowserContextActionProvider>)(object)env.Actions).Calls.Single(call => call.Method.GetGenericArguments()[0] == archive.GetType());
         var actions = new ContextActionCollection();
         ((Delegate)args[0]!).DynamicInvoke(actions, archive);
 
         await actions["aligned-container"].Actions.Single(action => action.Label == "Check Alignment").OnClick!();
 
-        var dialog = ((CallRecorder)(object)env.Dialogs).Calls.Single();
+        var dialog = ((Fake<IDialogService>)(object)env.Dialogs).Calls.Single();
         Assert.Equal(typeof(AlignmentCheckDialog), dialog.Method.GetGenericArguments()[0]);
         Assert.Same(archive, ((DialogParameters)dialog.Args[0]!)["File"]);
         var infos = await ((IAlignedContainerFileData)archive).CheckAlignment();

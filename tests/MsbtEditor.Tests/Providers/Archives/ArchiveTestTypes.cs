@@ -1,4 +1,3 @@
-using System.Reflection;
 using AeonSake.NintendoTools.FileFormats.Arc;
 using AeonSake.NintendoTools.FileFormats.Darc;
 using AeonSake.NintendoTools.FileFormats.Narc;
@@ -12,32 +11,6 @@ using MsbtEditor.Tests.Core;
 namespace MsbtEditor.Tests.Providers.Archives;
 
 /// <summary>
-/// Records every call made on an interface and does nothing else.
-/// </summary>
-public class CallRecorder : DispatchProxy
-{
-    public List<(MethodInfo Method, object?[] Args)> Calls { get; } = [];
-
-    public static T Create<T>() where T : class => DispatchProxy.Create<T, CallRecorder>();
-
-    protected override object? Invoke(MethodInfo? method, object?[]? args)
-    {
-        Calls.Add((method!, args!));
-        return method.ReturnType == typeof(Task) ? Task.CompletedTask : null;
-    }
-}
-
-/// <summary>
-/// Game config provider holding one fixed config.
-/// </summary>
-internal sealed class FixedConfigProvider<T>(T config) : IGameConfigProvider<T> where T : ConfigBase
-{
-    public SingleOrArray<T> CurrentValue { get; } = new(config);
-    public event EventHandler? ConfigChanged;
-    public void Dispose() => ConfigChanged = null;
-}
-
-/// <summary>
 /// The archive providers over temporary folders, joined by the app's file data factory.
 /// </summary>
 internal sealed class ArchiveEnvironment : IDisposable
@@ -47,9 +20,9 @@ internal sealed class ArchiveEnvironment : IDisposable
 
     public ArchiveEnvironment(bool checkAlignment = false)
     {
-        var icons = CallRecorder.Create<IFileIconProvider>();
-        Actions = CallRecorder.Create<IFileBrowserContextActionProvider>();
-        Dialogs = CallRecorder.Create<IDialogService>();
+        var icons = Fake<IFileIconProvider>.Create();
+        Actions = Fake<IFileBrowserContextActionProvider>.Create();
+        Dialogs = Fake<IDialogService>.Create();
         // ".bin" entries want 0x80, which the test archives, written with the default 4, do not have.
         var sarcConfig = new SarcConfig { CheckAlignment = checkAlignment };
         sarcConfig.Alignment.Add(".bin", 0x80);

@@ -1,4 +1,3 @@
-using MsbtEditor.Providers;
 
 namespace MsbtEditor.Tests.Providers.Btxt;
 

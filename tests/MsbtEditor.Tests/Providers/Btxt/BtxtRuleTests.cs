@@ -1,6 +1,5 @@
 using MsbtEditor.Core;
 using MsbtEditor.Providers;
-using MsbtEditor.Tests.Providers.Tables;
 
 namespace MsbtEditor.Tests.Providers.Btxt;
 
@@ -24,6 +23,6 @@ public sealed class BtxtRuleTests
     {
         var bytes = "TEXT\0\0\0\0"u8.ToArray();
 
-        Assert.False(new BtxtFileDataProvider(new TablesEditors(), new TablesEditors()).TryParse(new MemoryStream(bytes), new VirtualFileStorageProvider("test.btxt", bytes), null!, null, out _));
+        Assert.False(new BtxtFileDataProvider(new TestEditorProvider(), new TestEditorProvider()).TryParse(new MemoryStream(bytes), new VirtualFileStorageProvider("test.btxt", bytes), null!, null, out _));
     }
 }

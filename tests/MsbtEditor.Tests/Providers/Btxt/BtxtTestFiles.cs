@@ -14,7 +14,7 @@ internal static class BtxtTestFiles
     /// Opens BTXT bytes through the BTXT provider.
     /// </summary>
     public static (BtxtFileData File, ITextEditorContent Content) Open(byte[] bytes)
-        => TablesEditors.Open<BtxtFileData>(editors => new BtxtFileDataProvider(editors, editors), "test.btxt", bytes);
+        => TestEditorProvider.Open<BtxtFileData>(editors => new BtxtFileDataProvider(editors, editors), "test.btxt", bytes);
 
     /// <summary>
     /// A BTXT file: "BTXT", major and minor u16, then each label null-terminated in UTF-8 and its text in UTF-16LE.

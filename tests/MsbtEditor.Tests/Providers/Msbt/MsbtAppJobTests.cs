@@ -21,40 +21,14 @@ public sealed class MsbtAppJobTests : IDisposable
 
     public MsbtAppJobTests()
     {
-        var services = new ServiceCollection();
-        services.AddLogging();
-        services.AddSingleton<IFilePathProvider>(_paths);
-        services.AddSingleton<ISettingsService, SettingsService>();
-        services.AddSettings<FileListSettings>("FileBrowser");
-        services.AddSettings<UpdateSettings>("Update");
-        services.AddSettings<LayoutSettings>("Layout");
-        services.AddSettings<DebugSettings>("Debug");
+        var services = AppStateTestServices.Create(_paths);
         services.AddSingleton<IJsRuntimeProvider>(new MonacoRuntime());
         services.AddEditors();
         services.AddScoped<IFileIconProvider, FileIconProvider>();
-        services.AddSingleton<IGameConfigProvider<MsbtConfig>>(new TestMsbtConfigProvider(MsbtTestFiles.Config()));
+        services.AddSingleton<IGameConfigProvider<MsbtConfig>>(new FixedConfigProvider<MsbtConfig>(MsbtTestFiles.Config()));
         services.AddProvider<MsbtFileDataProvider>();
-        services.AddProvider<SystemFileDataProvider>();
-        services.AddScoped<IFileDataFactory, FileDataFactory>();
-        services.AddScoped<IFileListService, FileListService>();
-        services.AddScoped<IEditorService, EditorService>();
-        services.AddScoped<IStatusService, StatusService>();
-        services.AddScoped<ILayoutManager, LayoutManager>();
-        services.AddScoped<ISettingsSectionProvider, SettingsSectionProvider>();
-        services.AddScoped<IHeaderFileContextActionProvider, HeaderFileContextActionProvider>();
-        services.AddScoped<IHeaderDataContextActionProvider, HeaderDataContextActionProvider>();
-        services.AddScoped<IHeaderViewContextActionProvider, HeaderViewContextActionProvider>();
-        services.AddScoped<IFileBrowserContextActionProvider, FileBrowserContextActionProvider>();
-        services.AddScoped<IEditorTabContextActionProvider, EditorTabContextActionProvider>();
-        services.AddScoped<IEditorTabGroupContextActionProvider, EditorTabGroupContextActionProvider>();
-        services.AddSingleton<IInitializationDataProvider, InitializationDataProvider>();
         _dialogs = (AnsweringDialogs)(object)DispatchProxy.Create<IDialogService, AnsweringDialogs>();
         services.AddSingleton((IDialogService)(object)_dialogs);
-        services.AddSingleton(WindowClosingTests.Fake<IWindowHandle>.Create());
-        services.AddSingleton(WindowClosingTests.Fake<IGameConfigStore>.Create());
-        services.AddSingleton(WindowClosingTests.Fake<IGameConfigService>.Create());
-        services.AddSingleton(WindowClosingTests.Fake<IWindowManager>.Create());
-        services.AddSingleton(WindowClosingTests.Fake<IBrowserContextService>.Create());
         _scope = services.BuildServiceProvider().CreateScope();
         _app = ActivatorUtilities.CreateInstance<AppStateService>(_scope.ServiceProvider);
         File.WriteAllBytes(Path.Combine(_folder, "a.msbt"), MsbtTestFiles.Write(MsbtTestFiles.Sample()));

@@ -16,7 +16,7 @@ public class MsbtEditorAidTests : BunitContext
     [Fact]
     public async Task Completion_AfterBracesOffersTags_AfterTagSpaceOffersItsArguments()
     {
-        var provider = new MsbtTextEditorCompletionItemProvider(new TestMsbtConfigProvider(MsbtTestFiles.Config()));
+        var provider = new MsbtTextEditorCompletionItemProvider(new FixedConfigProvider<MsbtConfig>(MsbtTestFiles.Config()));
         var file = MsbtTestFiles.Open(MsbtTestFiles.Sample());
 
         var tags = await provider.ProvideItems(Context<TextEditorCompletionContext>("Hi {{", "}}", file, "{{", "", "Hi {{"));
@@ -35,7 +35,7 @@ public class MsbtEditorAidTests : BunitContext
     [InlineData("{{color na", "me=\"red\"}}", "name", "Color name")]
     public async Task Hover_OnTagTypeOrArgument_ShowsDescription(string before, string after, string word, string description)
     {
-        var provider = new MsbtTextEditorHoverProvider(new TestMsbtConfigProvider(MsbtTestFiles.Config()));
+        var provider = new MsbtTextEditorHoverProvider(new FixedConfigProvider<MsbtConfig>(MsbtTestFiles.Config()));
 
         var text = await provider.ProvideText(Context<TextEditorHoverContext>(before, after, MsbtTestFiles.Open(MsbtTestFiles.Sample()), word));
 
@@ -45,7 +45,7 @@ public class MsbtEditorAidTests : BunitContext
     [Fact]
     public void Glossary_ListsConfigTagsWithTypesAndArguments()
     {
-        Services.AddSingleton<IGameConfigProvider<MsbtConfig>>(new TestMsbtConfigProvider(MsbtTestFiles.Config()));
+        Services.AddSingleton<IGameConfigProvider<MsbtConfig>>(new FixedConfigProvider<MsbtConfig>(MsbtTestFiles.Config()));
         Services.AddSingleton(DispatchProxy.Create<IEditorService, NoEditorService>());
 
         var cut = Render<TagGlossaryPanel>();

@@ -1,4 +1,3 @@
-using AeonSake.NintendoTools.FileFormats.Msbt;
 
 namespace MsbtEditor.Tests.Providers.Msbt;
 

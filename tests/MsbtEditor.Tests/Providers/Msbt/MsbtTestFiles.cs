@@ -6,22 +6,6 @@ using YamlDotNet.Serialization;
 namespace MsbtEditor.Tests.Providers.Msbt;
 
 /// <summary>
-/// Game config with one MSBT config section, as the provider reads it.
-/// </summary>
-internal sealed class TestMsbtConfigProvider : IGameConfigProvider<MsbtConfig>
-{
-    public TestMsbtConfigProvider(MsbtConfig config) => CurrentValue = new SingleOrArray<MsbtConfig>(config);
-
-    public SingleOrArray<MsbtConfig> CurrentValue { get; }
-
-    public event EventHandler? ConfigChanged { add { } remove { } }
-
-    public void Dispose()
-    {
-    }
-}
-
-/// <summary>
 /// MSBT files made in memory for the tests, with a game config naming their tags and attributes.
 /// </summary>
 internal static class MsbtTestFiles
@@ -125,13 +109,13 @@ internal static class MsbtTestFiles
     {
         var path = Path.Combine(Directory.CreateTempSubdirectory("msbt").FullName, "test.msbt");
         File.WriteAllBytes(path, bytes);
-        return new(new TestMsbtConfigProvider(Config()), new FileStorageProvider(path), null);
+        return new(new FixedConfigProvider<MsbtConfig>(Config()), new FileStorageProvider(path), null);
     }
 
     /// <summary>
     /// The text editor content of the file.
     /// </summary>
-    public static MsbtTextEditorContent Content(MsbtFileData file) => new(file, new TestMsbtConfigProvider(Config()));
+    public static MsbtTextEditorContent Content(MsbtFileData file) => new(file, new FixedConfigProvider<MsbtConfig>(Config()));
 
     /// <summary>
     /// The stored bytes of the file.

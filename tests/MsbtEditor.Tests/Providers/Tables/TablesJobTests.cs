@@ -82,7 +82,7 @@ public sealed class TablesJobTests
     [Fact]
     public async Task OpenMsbp_ShowsEverySectionReadOnly()
     {
-        var (file, content) = TablesEditors.Open<MsbpFileData>(editors => new MsbpFileDataProvider(editors), "test.msbp", TablesTestFiles.Msbp());
+        var (file, content) = TestEditorProvider.Open<MsbpFileData>(editors => new MsbpFileDataProvider(editors), "test.msbp", TablesTestFiles.Msbp());
 
         Assert.True(file.IsReadOnly);
         Assert.True(content.IsReadOnly);

@@ -1,5 +1,4 @@
 using System.Text;
-using AeonSake.Blazor.Icons;
 using AeonSake.NintendoTools.FileFormats.Bcsv;
 using MsbtEditor.Core;
 using MsbtEditor.Editors;
@@ -8,11 +7,19 @@ using MsbtEditor.Providers;
 namespace MsbtEditor.Tests.Providers.Tables;
 
 /// <summary>
-/// Game config with one BCSV section, as the BCSV provider reads it.
+/// Table files made in memory for the tests.
 /// </summary>
-internal sealed class TestBcsvConfigProvider : IGameConfigProvider<BcsvConfig>
+internal static class TablesTestFiles
 {
-    public TestBcsvConfigProvider()
+    /// <summary>
+    /// One column of each type, named with a type suffix.
+    /// </summary>
+    private static readonly string[] TypedColumns = ["A.s8", "B.u8", "C.s16", "D.u16", "E.s32", "F.u32", "G.s64", "H.u64", "I.f32", "J.f64", "K.crc32", "L.mmh3", "M string8", "N.u8[]"];
+
+    /// <summary>
+    /// Game config with one BCSV section, as the BCSV provider reads it.
+    /// </summary>
+    private static BcsvConfig Config()
     {
         var config = new BcsvConfig
         {
@@ -25,71 +32,20 @@ internal sealed class TestBcsvConfigProvider : IGameConfigProvider<BcsvConfig>
             FieldHashes = new() { CrcHashes = ["Sword", "Shield"], Mmh3Hashes = ["Gold"] },
         };
         config.Validate(string.Empty);
-        CurrentValue = new SingleOrArray<BcsvConfig>(config);
+        return config;
     }
 
-    /// <summary>
-    /// One column of each type, named with a type suffix.
-    /// </summary>
-    private static readonly string[] TypedColumns = ["A.s8", "B.u8", "C.s16", "D.u16", "E.s32", "F.u32", "G.s64", "H.u64", "I.f32", "J.f64", "K.crc32", "L.mmh3", "M string8", "N.u8[]"];
-
-    public SingleOrArray<BcsvConfig> CurrentValue { get; }
-
-    public event EventHandler? ConfigChanged { add { } remove { } }
-
-    public void Dispose()
-    {
-    }
-}
-
-/// <summary>
-/// Keeps the text editor a provider registers and opens files through the provider.
-/// </summary>
-internal sealed class TablesEditors : ITextEditorProvider, IFileIconProvider
-{
-    private TextEditorOptions? _editor;
-
-    public void Register<T>(TextEditorOptions<T> options) where T : FileData => _editor = options;
-
-    public bool HasFactory<T>() where T : FileData => _editor != null;
-
-    public IReadOnlyCollection<IEditorFactory> GetFactories<T>() where T : FileData => [];
-
-    public void Register<T>(IIconBuilder builder) where T : FileData
-    {
-    }
-
-    public IIconBuilder GetIcon<T>(T file) where T : FileData => throw new NotSupportedException();
-
-    public IIconBuilder GetDefaultIcon() => throw new NotSupportedException();
-
-    /// <summary>
-    /// Detects the bytes with the provider and returns the file and its registered text content.
-    /// </summary>
-    public static (T File, ITextEditorContent Content) Open<T>(Func<TablesEditors, IFileDataProvider> create, string name, byte[] bytes) where T : FileData
-    {
-        var editors = new TablesEditors();
-        Assert.True(create(editors).TryParse(new MemoryStream(bytes), new VirtualFileStorageProvider(name, bytes), null!, null, out var file));
-        return ((T)file, ((TextEditorOptions<T>)editors._editor!).Factory((T)file));
-    }
-}
-
-/// <summary>
-/// Table files made in memory for the tests.
-/// </summary>
-internal static class TablesTestFiles
-{
     /// <summary>
     /// Opens BCSV bytes through the BCSV provider.
     /// </summary>
     public static (BcsvFileData File, ITextEditorContent Content) OpenBcsv(byte[] bytes)
-        => TablesEditors.Open<BcsvFileData>(editors => new BcsvFileDataProvider(new TestBcsvConfigProvider(), editors, editors), "test.bcsv", bytes);
+        => TestEditorProvider.Open<BcsvFileData>(editors => new BcsvFileDataProvider(new FixedConfigProvider<BcsvConfig>(Config()), editors, editors), "test.bcsv", bytes);
 
     /// <summary>
     /// Opens NLText bytes through the NLText provider.
     /// </summary>
     public static (NLTextFileData File, ITextEditorContent Content) OpenNLText(string name, byte[] bytes)
-        => TablesEditors.Open<NLTextFileData>(editors => new NLTextFileDataProvider(editors, editors), name, bytes);
+        => TestEditorProvider.Open<NLTextFileData>(editors => new NLTextFileDataProvider(editors, editors), name, bytes);
 
     /// <summary>
     /// A BCSV table with columns parsed from the header lines.

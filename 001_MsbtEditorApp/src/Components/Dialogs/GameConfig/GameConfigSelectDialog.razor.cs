@@ -55,6 +55,7 @@ public class GameConfigSelectDialog : DialogBase, IDisposable
         InvokeAsync(StateHasChanged);
     }
 
+    /// <inheritdoc />
     public void Dispose()
     {
         Store.EntriesChanged -= OnEntriesChanged;

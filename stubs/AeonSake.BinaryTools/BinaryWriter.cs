@@ -16,17 +16,13 @@ public sealed class BinaryWriter : IDisposable
     }
 
     public Stream BaseStream { get; }
-    public bool BigEndian { get; set; }
+    public bool BigEndian { get; }
     public long Position { get => BaseStream.Position; set => BaseStream.Position = value; }
 
     public void JumpTo(long position) => BaseStream.Position = position;
 
     /// <summary>Pads with the given byte up to the next multiple of alignment.</summary>
-    public void Align(int alignment, byte padding = 0)
-    {
-        var rest = BaseStream.Position % alignment;
-        for (var i = rest == 0 ? alignment : rest; i < alignment; ++i) BaseStream.WriteByte(padding);
-    }
+    public void Align(int alignment, byte padding = 0) => Pad((int)((alignment - BaseStream.Position % alignment) % alignment), padding);
 
     public void Pad(int count, byte padding = 0)
     {

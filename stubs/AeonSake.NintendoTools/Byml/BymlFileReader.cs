@@ -22,13 +22,10 @@ public sealed class BymlFileReader
         return version is >= 1 and <= 7;
     }
 
-    /// <summary>Reads a BYML document from the stream's current position. Nodes at one offset are read once and shared.</summary>
+    /// <summary>Reads a BYML document from the stream. Nodes at one offset are read once and shared.</summary>
     public BymlFile Read(Stream stream)
     {
-        var data = new MemoryStream();
-        stream.CopyTo(data);
-        data.Position = 0;
-        using var reader = new BinaryReader(data);
+        using var reader = new BinaryReader(stream);
 
         reader.BigEndian = reader.ReadByte() == 'B';
         reader.Skip(1);
@@ -142,7 +139,7 @@ public sealed class BymlFileReader
                 var array = new BymlArray();
                 context.Nodes[offset] = array;
                 var types = reader.ReadBytes(count);
-                var values = start + (count + 3) / 4 * 4;
+                var values = start + AlignmentHelper.Align(count, 4);
                 for (var i = 0; i < count; ++i) array.Add(ReadNode(context, types[i], values + i * 4));
                 return array;
             }

@@ -150,7 +150,7 @@ public sealed class BymlFileWriter
                 foreach (var child in array) writer.Write(child.Type);
                 writer.Align(4);
                 writer.Pad(4 * array.Count);
-                WriteValues(context, array, offset + 4 + (uint)(array.Count + 3) / 4 * 4, 4, 0);
+                WriteValues(context, array, offset + 4 + (uint)AlignmentHelper.Align(array.Count, 4), 4, 0);
                 break;
             case BymlMapNode<string> dictionary:
             {

@@ -17,13 +17,15 @@ public sealed class SarcFileWriter
         var entries = file.Files.Select(f =>
         {
             var name = f.Name.Replace('\\', '/');
-            var named = !(name.Length == 10 && name.StartsWith("0x") && uint.TryParse(name[2..], NumberStyles.HexNumber, null, out _));
-            var hash = named ? Hash(name, file.HashKey) : uint.Parse(name[2..], NumberStyles.HexNumber);
-            return (Name: name, Named: named, Hash: hash, f.Data, Alignment: Alignment.GetAlignment(name, hash));
+            uint hash = 0;
+            var named = !(name.Length == 10 && name.StartsWith("0x") && uint.TryParse(name[2..], NumberStyles.HexNumber, null, out hash));
+            if (named) hash = Hash(name, file.HashKey);
+            var nameSize = named ? AlignmentHelper.Align(Encoding.UTF8.GetByteCount(name) + 1, 4) : 0;
+            return (Name: name, Named: named, NameSize: nameSize, Hash: hash, f.Data, Alignment: Alignment.GetAlignment(name, hash));
         }).OrderBy(e => e.Hash).ToList();
 
         var namesStart = 0x20 + entries.Count * 16 + 8;
-        var namesEnd = namesStart + entries.Where(e => e.Named).Sum(e => AlignmentHelper.Align(Encoding.UTF8.GetByteCount(e.Name) + 1, 4));
+        var namesEnd = namesStart + entries.Sum(e => e.NameSize);
         var dataStart = AlignmentHelper.Align(namesEnd, entries.Select(e => e.Alignment).DefaultIfEmpty(1).Max());
         var starts = new long[entries.Count];
         var position = dataStart;
@@ -53,7 +55,7 @@ public sealed class SarcFileWriter
             writer.Write(entries[i].Named ? 0x01000000 | (uint)(nameOffset / 4) : 0u);
             writer.Write((uint)(starts[i] - dataStart));
             writer.Write((uint)(starts[i] - dataStart + entries[i].Data.Length));
-            if (entries[i].Named) nameOffset += AlignmentHelper.Align(Encoding.UTF8.GetByteCount(entries[i].Name) + 1, 4);
+            nameOffset += entries[i].NameSize;
         }
 
         writer.Write("SFNT", Encoding.ASCII);

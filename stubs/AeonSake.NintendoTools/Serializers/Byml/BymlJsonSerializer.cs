@@ -7,9 +7,9 @@ using AeonSake.NintendoTools.FileFormats.Byml;
 namespace AeonSake.NintendoTools.Serializers.Byml;
 
 /// <summary>Writes a BYML document as indented JSON. Keeps no state between calls, so one instance may be shared.</summary>
-public sealed class BymlJsonSerializer : IFileSerializer<BymlFile>
+public sealed class BymlJsonSerializer
 {
-    /// <inheritdoc/>
+    /// <summary>Serializes the document to JSON text.</summary>
     public string Serialize(BymlFile file)
     {
         using var data = new MemoryStream();

@@ -98,7 +98,7 @@ internal static class TextConverter
             }
             if (state == 4)
             {
-                textLines!.Add(IsDelimiter(line) && line != MessageDelimiter ? line[2..^2] : line);
+                textLines!.Add(IsDelimiter(line) ? line[2..^2] : line);
                 continue;
             }
 

@@ -10,7 +10,7 @@ namespace MsbtEditor.Tests.App;
 /// </summary>
 internal static class AppStateTestServices
 {
-    public static ServiceCollection Create(TestFilePathProvider paths)
+    public static ServiceCollection Create(IFilePathProvider paths)
     {
         var services = new ServiceCollection();
         services.AddLogging();

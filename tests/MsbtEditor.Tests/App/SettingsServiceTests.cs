@@ -2,12 +2,13 @@ using System.Text.Json;
 using Microsoft.Extensions.DependencyInjection;
 using MsbtEditor.App;
 using MsbtEditor.Core;
+using MsbtEditor.Tests.Core;
 
 namespace MsbtEditor.Tests.App;
 
 public sealed class SettingsServiceTests : IDisposable
 {
-    private readonly TestFilePathProvider _paths = new();
+    private readonly TempPathProvider _paths = new();
 
     [Fact]
     public void Update_WritesOneObjectPerKey_AndANewServiceReadsItBack()
@@ -65,13 +66,5 @@ public sealed class SettingsServiceTests : IDisposable
         return services.BuildServiceProvider();
     }
 
-    public void Dispose() => Directory.Delete(_paths.DataFolder, true);
-}
-
-/// <summary>
-/// Keeps the application's data in a fresh temporary folder.
-/// </summary>
-internal sealed class TestFilePathProvider : FilePathProvider
-{
-    public override string DataFolder { get; } = Directory.CreateTempSubdirectory("appsvc").FullName;
+    public void Dispose() => _paths.Dispose();
 }

@@ -3,6 +3,7 @@ using MsbtEditor.App;
 using MsbtEditor.Core;
 using MsbtEditor.Core.Components.Dialogs;
 using MsbtEditor.Editors;
+using MsbtEditor.Tests.Core;
 
 namespace MsbtEditor.Tests.App;
 
@@ -13,7 +14,7 @@ public sealed class WindowClosingTests
     [InlineData(DialogButtons.No, false)]
     public async Task ClosingWithAModifiedFile_AsksToSave_AndStaysOpenOnlyWhenCancelled(DialogButtons answer, bool staysOpen)
     {
-        var paths = new TestFilePathProvider();
+        using var paths = new TempPathProvider();
         var services = AppStateTestServices.Create(paths);
         services.AddScoped<IDialogStore, DialogStore>();
         services.AddScoped<IDialogService, DialogService>();
@@ -40,6 +41,5 @@ public sealed class WindowClosingTests
 
         Assert.Equal(staysOpen, await closing);
         Assert.Equal(staysOpen, provider.GetRequiredService<IFileListService>().Contains(file));
-        Directory.Delete(paths.DataFolder, true);
     }
 }

@@ -34,8 +34,8 @@ public sealed class CompressionJobTests : IDisposable
     {
         using var file = Open("a.png.zs", Png);
 
-        Assert.Equal(await File.ReadAllBytesAsync(file.InternalFilePath), await ReadAll(file, true));
-        Assert.Equal(Png, await ReadAll(file, false));
+        Assert.Equal(await File.ReadAllBytesAsync(file.InternalFilePath), await FileBytes.Read(file, true));
+        Assert.Equal(Png, await FileBytes.Read(file, false));
     }
 
     [Fact]
@@ -49,7 +49,7 @@ public sealed class CompressionJobTests : IDisposable
 
         await file.Write(new MemoryStream(Compress(Png)), true);
         Assert.Equal(Compress(Png), await File.ReadAllBytesAsync(file.InternalFilePath));
-        Assert.Equal(Png, await ReadAll(file, false));
+        Assert.Equal(Png, await FileBytes.Read(file, false));
     }
 
     [Fact]
@@ -78,7 +78,7 @@ public sealed class CompressionJobTests : IDisposable
 
         Assert.IsType<SystemFileDataProvider.SystemFileData>(file);
         Assert.False(file.IsCompressed);
-        Assert.Equal(await File.ReadAllBytesAsync(file.InternalFilePath), await ReadAll(file, false));
+        Assert.Equal(await File.ReadAllBytesAsync(file.InternalFilePath), await FileBytes.Read(file, false));
     }
 
     public void Dispose() => _env.Dispose();
@@ -88,13 +88,6 @@ public sealed class CompressionJobTests : IDisposable
         var path = Path.Combine(_env.Paths.AppRoot, name);
         File.WriteAllBytes(path, Compress(content));
         return _factory.Create(new FileStorageProvider(path));
-    }
-
-    private static async Task<byte[]> ReadAll(FileData file, bool raw)
-    {
-        using var stream = new MemoryStream();
-        await file.Read(stream, raw);
-        return stream.ToArray();
     }
 
     private static byte[] Compress(byte[] data)

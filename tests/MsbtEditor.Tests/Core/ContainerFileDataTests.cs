@@ -31,9 +31,8 @@ public class ContainerFileDataTests
 
     private static async Task<string> ReadText(FileData file, bool raw)
     {
-        var output = new MemoryStream();
-        await file.Read(output, raw);
-        return Encoding.UTF8.GetString(raw ? Unzip(output.ToArray()) : output.ToArray());
+        var bytes = await FileBytes.Read(file, raw);
+        return Encoding.UTF8.GetString(raw ? Unzip(bytes) : bytes);
     }
 
     private static byte[] Unzip(byte[] data)
@@ -90,9 +89,7 @@ public class ContainerFileDataTests
 
         Assert.Equal(["a", "b", "pack"], log);
         Assert.False(pack.IsModified);
-        var output = new MemoryStream();
-        await pack.Read(output, false);
-        Assert.Equal("AB2", Encoding.UTF8.GetString(output.ToArray()));
+        Assert.Equal("AB2", Encoding.UTF8.GetString(await FileBytes.Read(pack, false)));
     }
 
     [Fact]
@@ -154,9 +151,7 @@ public class ContainerFileDataTests
             zip.Write("text"u8);
         using var file = new TestLeafFile(new GZipWrapper(new VirtualFileStorageProvider("f.gz", stored.ToArray())));
 
-        var output = new MemoryStream();
-        await file.Read(output, true);
-        Assert.Equal(stored.ToArray(), output.ToArray());
+        Assert.Equal(stored.ToArray(), await FileBytes.Read(file, true));
         Assert.Equal("text", await ReadText(file, false));
 
         await file.Write(new MemoryStream("new"u8.ToArray()), false);

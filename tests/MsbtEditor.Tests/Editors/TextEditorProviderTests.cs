@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Text.Json;
 using BlazorMonaco.Editor;
 using Microsoft.Extensions.DependencyInjection;
@@ -14,11 +15,7 @@ public sealed class TextEditorProviderTests
 
     public TextEditorProviderTests()
     {
-        _provider = new ServiceCollection()
-            .AddEditors()
-            .AddSingleton<IJsRuntimeProvider>(_js)
-            .BuildServiceProvider()
-            .GetRequiredService<ITextEditorProvider>();
+        _provider = Provider(_js);
     }
 
     [Fact]
@@ -79,6 +76,32 @@ public sealed class TextEditorProviderTests
         Assert.Equal(expected, data.IsReadOnly);
     }
 
+    /// <summary>
+    /// A start-up file opens as soon as the window's circuit starts, while Monaco may still be loading in the page.
+    /// </summary>
+    [Fact]
+    public async Task AFileOpenedAtStart_GetsItsTextModelOnlyOnceMonacoHasLoaded()
+    {
+        var monacoReady = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+        var js = new RecordingJsRuntime(monacoReady.Task);
+        var provider = Provider(js);
+        provider.Register(Options<TextFile>("Text", "plaintext"));
+
+        var editor = provider.GetFactories<TextFile>().First().CreateEditor(new TextFile());
+        await Task.Delay(100);
+        Assert.DoesNotContain(js.Calls, call => call.Identifier.Contains("createModel"));
+
+        monacoReady.SetResult();
+        await editor.WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.Contains(js.Calls, call => call.Identifier.Contains("createModel"));
+    }
+
+    private static ITextEditorProvider Provider(RecordingJsRuntime js) => new ServiceCollection()
+        .AddEditors()
+        .AddSingleton<IJsRuntimeProvider>(js)
+        .BuildServiceProvider()
+        .GetRequiredService<ITextEditorProvider>();
+
     private string Argument(string identifier) => ((JsonElement)_js.Calls.Single(c => c.Identifier == identifier).Args![1]!).GetRawText();
 
     private static TextEditorOptions<T> Options<T>(string name, string language, bool readOnly = false) where T : FileData => new()
@@ -103,19 +126,22 @@ public sealed class TextEditorProviderTests
     }
 
     /// <summary>
-    /// Records every call, its own module's included; a created model gets a fresh id.
+    /// Records every call, its own module's included; a created model gets a fresh id. The page's "whenMonacoReady"
+    /// waits for the given task, if any.
     /// </summary>
-    private sealed class RecordingJsRuntime : IJSRuntime, IJSObjectReference, IJsRuntimeProvider
+    private sealed class RecordingJsRuntime(Task? monacoReady = null) : IJSRuntime, IJSObjectReference, IJsRuntimeProvider
     {
-        public List<(string Identifier, object?[]? Args)> Calls { get; } = [];
+        public ConcurrentQueue<(string Identifier, object?[]? Args)> Calls { get; } = new();
         public IJSRuntime Runtime => this;
 
-        public ValueTask<TValue> InvokeAsync<TValue>(string identifier, object?[]? args)
+        public async ValueTask<TValue> InvokeAsync<TValue>(string identifier, object?[]? args)
         {
-            Calls.Add((identifier, args));
+            Calls.Enqueue((identifier, args));
+            if (identifier == "whenMonacoReady" && monacoReady is not null)
+                await monacoReady;
             object? result = typeof(TValue) == typeof(TextModel) ? new TextModel { Id = Guid.NewGuid().ToString() }
                 : typeof(TValue) == typeof(IJSObjectReference) ? this : default(TValue);
-            return ValueTask.FromResult((TValue)result!);
+            return (TValue)result!;
         }
 
         public ValueTask<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, object?[]? args)

@@ -2,7 +2,7 @@ using Microsoft.Extensions.DependencyInjection;
 using MsbtEditor.App;
 using MsbtEditor.Core;
 using MsbtEditor.Providers;
-using MsbtEditor.Tests.App;
+using MsbtEditor.Tests.Core;
 
 namespace MsbtEditor.Tests.GameConfig;
 
@@ -12,7 +12,7 @@ namespace MsbtEditor.Tests.GameConfig;
 /// </summary>
 public sealed class GameConfigStoreTests : IDisposable
 {
-    private readonly TestFilePathProvider _paths = new();
+    private readonly TempPathProvider _paths = new();
     private readonly Dictionary<string, string> _files;
     private readonly LocalServer _server;
     private ServiceProvider _provider;
@@ -25,7 +25,7 @@ public sealed class GameConfigStoreTests : IDisposable
 
         _server = new LocalServer(path => _files.GetValueOrDefault(path));
 
-        File.WriteAllText(Path.Combine(_paths.DataFolder, "settings.json"), """{"GameConfig":{"CheckOnStart":false}}""");
+        File.WriteAllText(_paths.SettingsFile, """{"GameConfig":{"CheckOnStart":false}}""");
         _provider = Start();
     }
 
@@ -149,7 +149,7 @@ public sealed class GameConfigStoreTests : IDisposable
         var entry = await Download("example-base");
         await Service.Load(entry);
         var config = Service.CurrentConfig;
-        File.WriteAllText(Path.Combine(_paths.DataFolder, "GameConfigs", "default", "example-base.yaml"), yaml);
+        File.WriteAllText(Path.Combine(Path.GetDirectoryName(_paths.SettingsFile)!, "GameConfigs", "default", "example-base.yaml"), yaml);
 
         await Assert.ThrowsAnyAsync<Exception>(() => Service.Load(entry));
         Assert.Same(config, Service.CurrentConfig);
@@ -168,7 +168,7 @@ public sealed class GameConfigStoreTests : IDisposable
     {
         _provider.Dispose();
         _server.Dispose();
-        Directory.Delete(_paths.DataFolder, true);
+        _paths.Dispose();
     }
 
     private async Task<IGameConfigEntry> Download(string id)

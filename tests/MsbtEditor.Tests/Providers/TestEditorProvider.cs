@@ -32,11 +32,12 @@ internal sealed class TestEditorProvider : ITextEditorProvider, IFileIconProvide
         => ((TextEditorOptions<T>)Editors.Single(editor => editor.DisplayName == displayName)).Factory(file);
 
     /// <summary>
-    /// Detects the bytes with the provider and returns the file and its last registered text content.
+    /// Detects the bytes with the provider, registering its editors in the given or a new instance, and returns the
+    /// file and its last registered text content.
     /// </summary>
-    public static (T File, ITextEditorContent Content) Open<T>(Func<TestEditorProvider, IFileDataProvider> create, string name, byte[] bytes) where T : FileData
+    public static (T File, ITextEditorContent Content) Open<T>(Func<TestEditorProvider, IFileDataProvider> create, string name, byte[] bytes, TestEditorProvider? editors = null) where T : FileData
     {
-        var editors = new TestEditorProvider();
+        editors ??= new TestEditorProvider();
         Assert.True(create(editors).TryParse(new MemoryStream(bytes), new VirtualFileStorageProvider(name, bytes), null!, null, out var file));
         return ((T)file, ((TextEditorOptions<T>)editors.Editors[^1]).Factory((T)file));
     }

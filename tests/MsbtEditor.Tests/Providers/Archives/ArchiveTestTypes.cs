@@ -85,12 +85,7 @@ internal sealed class ArchiveEnvironment : IDisposable
     /// <summary>
     /// Content of the loaded entry with the given name.
     /// </summary>
-    public static async Task<byte[]> ReadEntry(ContainerFileData archive, string name)
-    {
-        using var stream = new MemoryStream();
-        await archive.Find(file => file.Name == name)!.Read(stream, false);
-        return stream.ToArray();
-    }
+    public static Task<byte[]> ReadEntry(ContainerFileData archive, string name) => FileBytes.Read(archive.Find(file => file.Name == name)!, false);
 
     public void Dispose() => Paths.Dispose();
 }

@@ -19,7 +19,7 @@ public sealed class BtxtJobTests
 
         await content.Save(edited);
 
-        var stored = await BtxtTestFiles.Bytes(file);
+        var stored = await FileBytes.Read(file, true);
         Assert.Equal(BtxtTestFiles.Btxt(1, 10, ("GUI_A", "Hallo"), ("GUI_B", "Bye"), ("GUI_C", "Neu")), stored);
         Assert.Equal(edited, (await BtxtTestFiles.Open(stored).Content.Load()).ReplaceLineEndings("\n"));
     }
@@ -28,11 +28,11 @@ public sealed class BtxtJobTests
     public async Task SaveWithoutVersionLine_ShowsErrorAndKeepsFile()
     {
         var (file, content) = BtxtTestFiles.Open(BtxtTestFiles.Btxt(1, 10, ("GUI_A", "Hello")));
-        var before = await BtxtTestFiles.Bytes(file);
+        var before = await FileBytes.Read(file, true);
 
         var error = await Assert.ThrowsAsync<InvalidDataException>(() => content.Save("--- GUI_A ---\nHello\n"));
 
         Assert.Equal("Missing version field.", error.Message);
-        Assert.Equal(before, await BtxtTestFiles.Bytes(file));
+        Assert.Equal(before, await FileBytes.Read(file, true));
     }
 }

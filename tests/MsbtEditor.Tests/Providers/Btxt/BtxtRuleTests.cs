@@ -15,7 +15,7 @@ public sealed class BtxtRuleTests
 
         await content.Save(text);
 
-        Assert.Equal(expected, await BtxtTestFiles.Bytes(file));
+        Assert.Equal(expected, await FileBytes.Read(file, true));
     }
 
     [Fact]

@@ -19,10 +19,8 @@ internal static class BtxtTestFiles
     /// <summary>
     /// A BTXT file: "BTXT", major and minor u16, then each label null-terminated in UTF-8 and its text in UTF-16LE.
     /// </summary>
-    public static byte[] Btxt(ushort major, ushort minor, params (string Label, string Text)[] entries)
+    public static byte[] Btxt(ushort major, ushort minor, params (string Label, string Text)[] entries) => TablesTestFiles.Data(writer =>
     {
-        using var stream = new MemoryStream();
-        using var writer = new BinaryWriter(stream);
         writer.Write("BTXT"u8);
         writer.Write(major);
         writer.Write(minor);
@@ -31,11 +29,5 @@ internal static class BtxtTestFiles
             writer.Write(Encoding.UTF8.GetBytes(label + "\0"));
             writer.Write(Encoding.Unicode.GetBytes(text + "\0"));
         }
-        return stream.ToArray();
-    }
-
-    /// <summary>
-    /// The stored bytes of the file.
-    /// </summary>
-    public static Task<byte[]> Bytes(MsbtEditor.Core.FileData file) => TablesTestFiles.Bytes(file);
+    });
 }

@@ -31,7 +31,7 @@ public class BymlEditorTests
         Assert.Contains("added: !u32 7", reopened);
         Assert.Contains("name: !str Luigi", reopened);
         Assert.Contains("ActorName: !f32 2.5", reopened);
-        var stored = new BymlFileReader().Read(new MemoryStream(await BymlTestFiles.Bytes(file)));
+        var stored = new BymlFileReader().Read(new MemoryStream(await FileBytes.Read(file, true)));
         var parameters = (BymlDictionary)((BymlDictionary)stored.RootNode)["params"];
         Assert.Equal(2.5f, ((BymlSingleValue)parameters[BymlTestFiles.Hash(BymlTestFiles.HashedName)]).Value);
     }
@@ -58,12 +58,12 @@ public class BymlEditorTests
     public async Task SaveInvalidYaml_ThrowsErrorAndKeepsFile(string yaml, string message)
     {
         var file = BymlTestFiles.Open(BymlTestFiles.Sample());
-        var before = await BymlTestFiles.Bytes(file);
+        var before = await FileBytes.Read(file, true);
 
         var error = await Assert.ThrowsAnyAsync<YamlException>(() => new BymlYamlTextEditorContent(file).Save(yaml));
 
         Assert.Contains(message, error.Message);
-        Assert.Equal(before, await BymlTestFiles.Bytes(file));
+        Assert.Equal(before, await FileBytes.Read(file, true));
     }
 
     [Theory]

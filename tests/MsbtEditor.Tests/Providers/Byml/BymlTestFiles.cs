@@ -1,7 +1,6 @@
 using AeonSake.BinaryTools.Converters;
 using AeonSake.NintendoTools.FileFormats.Byml;
 using AeonSake.NintendoTools.Hashing;
-using MsbtEditor.Core;
 using MsbtEditor.Providers;
 
 namespace MsbtEditor.Tests.Providers.Byml;
@@ -42,22 +41,9 @@ internal static class BymlTestFiles
     {
         using var stream = new MemoryStream();
         new BymlFileWriter().Write(file, stream);
-        editors ??= new TestEditorProvider();
         var config = new BymlConfig { Hashes = [HashedName] };
         config.Validate(string.Empty);
-        var provider = new BymlFileDataProvider(new FixedConfigProvider<BymlConfig>(config), editors, editors);
-        Assert.True(provider.TryParse(new MemoryStream(stream.ToArray()),
-            new VirtualFileStorageProvider("test.byml", stream.ToArray()), null!, null, out var data));
-        return (BymlFileData)data;
-    }
-
-    /// <summary>
-    /// The stored bytes of the file.
-    /// </summary>
-    public static async Task<byte[]> Bytes(FileData file)
-    {
-        using var stream = new MemoryStream();
-        await file.Read(stream, true);
-        return stream.ToArray();
+        return TestEditorProvider.Open<BymlFileData>(editors => new BymlFileDataProvider(new FixedConfigProvider<BymlConfig>(config), editors, editors),
+            "test.byml", stream.ToArray(), editors).File;
     }
 }

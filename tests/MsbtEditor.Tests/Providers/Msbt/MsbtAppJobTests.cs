@@ -8,19 +8,21 @@ using MsbtEditor.Core.Components.Dialogs;
 using MsbtEditor.Editors;
 using MsbtEditor.Providers;
 using MsbtEditor.Tests.App;
+using MsbtEditor.Tests.Core;
 
 namespace MsbtEditor.Tests.Providers.Msbt;
 
 public sealed class MsbtAppJobTests : IDisposable
 {
-    private readonly TestFilePathProvider _paths = new();
-    private readonly string _folder = Directory.CreateTempSubdirectory("msbtapp").FullName;
+    private readonly TempPathProvider _paths = new();
+    private readonly string _folder;
     private readonly IServiceScope _scope;
     private readonly AnsweringDialogs _dialogs;
     private readonly AppStateService _app;
 
     public MsbtAppJobTests()
     {
+        _folder = _paths.CreateTempDir().FullName;
         var services = AppStateTestServices.Create(_paths);
         services.AddSingleton<IJsRuntimeProvider>(new MonacoRuntime());
         services.AddEditors();
@@ -104,7 +106,7 @@ public sealed class MsbtAppJobTests : IDisposable
     {
         await _app.LoadFolder(_folder);
         var folder = Assert.IsType<FolderFileData>(Service<IFileListService>().Files.Single());
-        _dialogs.Path = Directory.CreateTempSubdirectory("msbttext").FullName;
+        _dialogs.Path = _paths.CreateTempDir().FullName;
         await _app.ExportTextFolder(folder);
         foreach (var name in new[] { "a.msbt.txt", "b.msbt.txt" })
             File.WriteAllText(Path.Combine(_dialogs.Path, name), File.ReadAllText(Path.Combine(_dialogs.Path, name)).Replace("world", name));
@@ -115,7 +117,6 @@ public sealed class MsbtAppJobTests : IDisposable
         Assert.Empty(_dialogs.Messages);
         Assert.Contains("a.msbt.txt", StoredText("a.msbt"));
         Assert.Contains("b.msbt.txt", StoredText("b.msbt"));
-        Directory.Delete(_dialogs.Path, true);
     }
 
     [Fact]
@@ -135,8 +136,7 @@ public sealed class MsbtAppJobTests : IDisposable
     public void Dispose()
     {
         _scope.Dispose();
-        Directory.Delete(_folder, true);
-        Directory.Delete(_paths.DataFolder, true);
+        _paths.Dispose();
     }
 
     private T Service<T>() where T : notnull => _scope.ServiceProvider.GetRequiredService<T>();

@@ -46,7 +46,7 @@ public class MsbtEditorAidTests : BunitContext
     public void Glossary_ListsConfigTagsWithTypesAndArguments()
     {
         Services.AddSingleton<IGameConfigProvider<MsbtConfig>>(new FixedConfigProvider<MsbtConfig>(MsbtTestFiles.Config()));
-        Services.AddSingleton(DispatchProxy.Create<IEditorService, NoEditorService>());
+        Services.AddSingleton(Fake<IEditorService>.Create());
 
         var cut = Render<TagGlossaryPanel>();
 
@@ -78,13 +78,5 @@ public class MsbtEditorAidTests : BunitContext
 
         public ValueTask<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, object?[]? args)
             => InvokeAsync<TValue>(identifier, args);
-    }
-
-    /// <summary>
-    /// Editor service with no tabs open.
-    /// </summary>
-    public class NoEditorService : DispatchProxy
-    {
-        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args) => null;
     }
 }

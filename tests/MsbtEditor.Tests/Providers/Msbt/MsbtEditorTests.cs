@@ -25,7 +25,7 @@ public class MsbtEditorTests
         await MsbtTestFiles.Content(file).Save(text);
 
         Assert.Equal(text, await MsbtTestFiles.Content(file).Load());
-        var stored = MsbtTestFiles.Read(await MsbtTestFiles.Bytes(file)).Messages[0];
+        var stored = MsbtTestFiles.Read(await FileBytes.Read(file, true)).Messages[0];
         Assert.Equal("Hello {{color name=\"red\"}}there{{/color}}!\n{{size:big percent=\"200\"}}Big", stored.Text);
         Assert.Equal((byte)0, stored.AttributeData["flag"]);
     }
@@ -36,12 +36,12 @@ public class MsbtEditorTests
     public async Task SaveInvalidAttribute_ThrowsErrorAndKeepsFile(string flag, string message)
     {
         var file = MsbtTestFiles.Open(MsbtTestFiles.Sample());
-        var before = await MsbtTestFiles.Bytes(file);
+        var before = await FileBytes.Read(file, true);
         var text = (await MsbtTestFiles.Content(file).Load()).Replace("flag: true\n  kind: Shout", "flag: " + flag);
 
         var error = await Assert.ThrowsAnyAsync<Exception>(() => MsbtTestFiles.Content(file).Save(text));
 
         if (message.Length > 0) Assert.Equal(message, error.Message);
-        Assert.Equal(before, await MsbtTestFiles.Bytes(file));
+        Assert.Equal(before, await FileBytes.Read(file, true));
     }
 }

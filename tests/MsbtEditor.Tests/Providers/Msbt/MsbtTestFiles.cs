@@ -118,16 +118,6 @@ internal static class MsbtTestFiles
     public static MsbtTextEditorContent Content(MsbtFileData file) => new(file, new FixedConfigProvider<MsbtConfig>(Config()));
 
     /// <summary>
-    /// The stored bytes of the file.
-    /// </summary>
-    public static async Task<byte[]> Bytes(FileData file)
-    {
-        using var stream = new MemoryStream();
-        await file.Read(stream, true);
-        return stream.ToArray();
-    }
-
-    /// <summary>
     /// Reads stored bytes with the test config, as another program would.
     /// </summary>
     public static MsbtFile Read(byte[] bytes)

@@ -23,7 +23,7 @@ public class MsbtTextRulesTests
 
         await MsbtTestFiles.Content(file).Save(text);
 
-        Assert.Equal(messageText, MsbtTestFiles.Read(await MsbtTestFiles.Bytes(file)).Messages[0].Text);
+        Assert.Equal(messageText, MsbtTestFiles.Read(await FileBytes.Read(file, true)).Messages[0].Text);
         Assert.Equal(text, await MsbtTestFiles.Content(file).Load());
     }
 
@@ -34,12 +34,12 @@ public class MsbtTextRulesTests
     public async Task UnknownTagOrValue_OnSave_ThrowsAndKeepsFile(string tag)
     {
         var file = MsbtTestFiles.Open(MsbtTestFiles.Sample());
-        var before = await MsbtTestFiles.Bytes(file);
+        var before = await FileBytes.Read(file, true);
         var text = (await MsbtTestFiles.Content(file).Load()).Replace("world", tag);
 
         await Assert.ThrowsAsync<InvalidDataException>(() => MsbtTestFiles.Content(file).Save(text));
 
-        Assert.Equal(before, await MsbtTestFiles.Bytes(file));
+        Assert.Equal(before, await FileBytes.Read(file, true));
     }
 
     [Theory]
@@ -54,7 +54,7 @@ public class MsbtTextRulesTests
 
         await MsbtTestFiles.Content(file).Save(text);
 
-        Assert.Equal(stored, MsbtTestFiles.Read(await MsbtTestFiles.Bytes(file)).Messages[0].AttributeData["flag"]);
+        Assert.Equal(stored, MsbtTestFiles.Read(await FileBytes.Read(file, true)).Messages[0].AttributeData["flag"]);
     }
 
     [Fact]
@@ -85,7 +85,7 @@ public class MsbtTextRulesTests
 
         await MsbtTestFiles.Content(file).Save(await MsbtTestFiles.Content(file).Load());
 
-        var stored = MsbtTestFiles.Read(await MsbtTestFiles.Bytes(file));
+        var stored = MsbtTestFiles.Read(await FileBytes.Read(file, true));
         Assert.Equal((bigEndian, encoding, version, 7, true, 12, true, 5),
             (stored.BigEndian, stored.EncodingType, stored.Version, stored.LabelGroups, stored.HasAttributes, stored.AttributeSize, stored.HasStyles, stored.Messages[1].StyleIndex));
         Assert.Equal(sample.Messages[0].Text, stored.Messages[0].Text);

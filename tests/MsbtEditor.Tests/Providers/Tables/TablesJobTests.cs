@@ -45,7 +45,7 @@ public sealed class TablesJobTests
 
         await content.Save(edited);
 
-        Assert.Equal(edited, await TablesTestFiles.OpenBcsv(await TablesTestFiles.Bytes(file)).Content.Load());
+        Assert.Equal(edited, await TablesTestFiles.OpenBcsv(await FileBytes.Read(file, true)).Content.Load());
     }
 
     [Theory]
@@ -56,12 +56,12 @@ public sealed class TablesJobTests
     public async Task SaveBcsvWithBadValue_ShowsErrorAndKeepsFile(string line, string replacement, string message)
     {
         var (file, content) = TablesTestFiles.OpenBcsv(Bcsv());
-        var before = await TablesTestFiles.Bytes(file);
+        var before = await FileBytes.Read(file, true);
 
         var error = await Assert.ThrowsAsync<InvalidDataException>(() => content.Save(BcsvText.Replace(line, replacement)));
 
         Assert.Equal(message, error.Message);
-        Assert.Equal(before, await TablesTestFiles.Bytes(file));
+        Assert.Equal(before, await FileBytes.Read(file, true));
     }
 
     [Fact]
@@ -73,7 +73,7 @@ public sealed class TablesJobTests
         await content.Save(text.Replace("Hello", "Good\nbye").Replace("{{name}}", "{{player}}"));
 
         Assert.Equal("--- 0 ---\nHello\n--- 1 ---\nHi {{name}}\n", text);
-        var stored = await TablesTestFiles.Bytes(file);
+        var stored = await FileBytes.Read(file, true);
         Assert.Equal(TablesTestFiles.NLText(1, "Good\nbye", "Hi \uFF20player\uFF20"), stored);
         Assert.Equal("--- 0 ---\nGood\nbye\n--- 1 ---\nHi {{player}}\n",
             (await TablesTestFiles.OpenNLText("test.txt", stored).Content.Load()).ReplaceLineEndings("\n"));

@@ -29,7 +29,7 @@ public sealed class TablesRuleTests
 
         await content.Save(text);
 
-        Assert.Equal(text, (await TablesTestFiles.OpenBcsv(await TablesTestFiles.Bytes(file)).Content.Load()).ReplaceLineEndings("\n"));
+        Assert.Equal(text, (await TablesTestFiles.OpenBcsv(await FileBytes.Read(file, true)).Content.Load()).ReplaceLineEndings("\n"));
     }
 
     [Theory]
@@ -41,7 +41,7 @@ public sealed class TablesRuleTests
 
         await content.Save("--- 0 ---\nA\n--- 1 ---\nBC\n");
 
-        Assert.Equal(TablesTestFiles.NLText(padding, "A", "BC"), await TablesTestFiles.Bytes(file));
+        Assert.Equal(TablesTestFiles.NLText(padding, "A", "BC"), await FileBytes.Read(file, true));
     }
 
     [Fact]

@@ -1,6 +1,5 @@
 using System.Text;
 using AeonSake.NintendoTools.FileFormats.Bcsv;
-using MsbtEditor.Core;
 using MsbtEditor.Editors;
 using MsbtEditor.Providers;
 
@@ -64,10 +63,8 @@ internal static class TablesTestFiles
     /// <summary>
     /// An NLText file: "TEXT", count, size and offset per string, then the strings each followed by padding zeros.
     /// </summary>
-    public static byte[] NLText(int padding, params string[] texts)
+    public static byte[] NLText(int padding, params string[] texts) => Data(writer =>
     {
-        using var stream = new MemoryStream();
-        using var writer = new BinaryWriter(stream);
         writer.Write("TEXT"u8);
         writer.Write(texts.Length);
         var offset = 8 + texts.Length * 8;
@@ -82,18 +79,7 @@ internal static class TablesTestFiles
             writer.Write(Encoding.UTF8.GetBytes(text));
             writer.Write(new byte[padding]);
         }
-        return stream.ToArray();
-    }
-
-    /// <summary>
-    /// The stored bytes of the file.
-    /// </summary>
-    public static async Task<byte[]> Bytes(FileData file)
-    {
-        using var stream = new MemoryStream();
-        await file.Read(stream, true);
-        return stream.ToArray();
-    }
+    });
 
     /// <summary>
     /// A little-endian UTF-8 MSBP (version 3) with one colour, an enum attribute, a tag group holding one tag with an
@@ -152,7 +138,10 @@ internal static class TablesTestFiles
         }
     });
 
-    private static byte[] Data(Action<BinaryWriter> write)
+    /// <summary>
+    /// The bytes written by the action.
+    /// </summary>
+    internal static byte[] Data(Action<BinaryWriter> write)
     {
         using var stream = new MemoryStream();
         using (var writer = new BinaryWriter(stream))

@@ -1657,6 +1657,17 @@ internal sealed class AppStateService : IAppStateService, IDisposable
         // call below.
         IEditorData[] tabArr = tabs as IEditorData[] ?? tabs.ToArray();
         List<IEditorData> modifiedTabs = tabArr.Where(tab => tab.IsModified && this._editorService.IsLastTab(tab)).ToList();
+        if (await this.ConfirmCloseTabs(modifiedTabs))
+        {
+            await this._editorService.CloseTabs(tabArr);
+        }
+    }
+
+    /// <summary>
+    /// Asks once whether to save the given modified tabs; false when the close is cancelled or a save fails.
+    /// </summary>
+    private async Task<bool> ConfirmCloseTabs(IReadOnlyCollection<IEditorData> modifiedTabs)
+    {
         if (modifiedTabs.Count > 0)
         {
             DialogButtons result = await this._dialogService.ShowMessageDialog("You have unsaved changes. Save files before closing?",
@@ -1667,7 +1678,7 @@ internal sealed class AppStateService : IAppStateService, IDisposable
                 case DialogButtons.Yes:
                     if (!await this.SaveEditorData(modifiedTabs))
                     {
-                        return;
+                        return false;
                     }
                     break;
                 case DialogButtons.No:
@@ -1679,11 +1690,11 @@ internal sealed class AppStateService : IAppStateService, IDisposable
 
                     break;
                 case DialogButtons.Cancel:
-                    return;
+                    return false;
             }
         }
 
-        await this._editorService.CloseTabs(tabArr);
+        return true;
     }
 
     /// <inheritdoc/>
@@ -1751,10 +1762,13 @@ internal sealed class AppStateService : IAppStateService, IDisposable
     }
 
     /// <inheritdoc/>
-    public Task CloseFile(FileData file)
+    public async Task CloseFile(FileData file)
     {
-        // Close all opened tabs of the file
-        return this.CloseTabs(this._editorService.GetAllUniqueTabs(file, false));
+        // Close all opened tabs of the file, every view of each; the prompt covers one view of each tab
+        if (await this.ConfirmCloseTabs(this._editorService.GetAllUniqueTabs(file, true)))
+        {
+            await this._editorService.CloseFile(file);
+        }
     }
 
     /// <inheritdoc/>

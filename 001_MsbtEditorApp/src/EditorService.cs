@@ -601,6 +601,7 @@ internal sealed class EditorService : IEditorService, IDisposable
         _tabGroups.Add(newNode.Tabs, newNode);
         // The setter moves the SelectedTabChanged subscription off the disposed group.
         ActiveTabGroup = newNode.Tabs;
+        node.NotifyChanges();
 
         await Parallel.ForEachAsync(tabs, async (tab, _) => await tab.DisposeAsync());
     }

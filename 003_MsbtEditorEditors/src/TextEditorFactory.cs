@@ -65,11 +65,11 @@ namespace MsbtEditor.Editors
                     DisposeData
                 );
                 modelCache.Add(model, file);
+                // Every returned editor is tracked once (a clone through OnCloneData); DisposeData
+                // removes one entry per disposal and frees the model only when none remain.
+                _editorCache.Add(file, textData);
             }
 
-            // Every returned editor is tracked; DisposeData removes one entry per disposal and
-            // frees the model only when none remain.
-            _editorCache.Add(file, textData);
             return textData;
         }
 

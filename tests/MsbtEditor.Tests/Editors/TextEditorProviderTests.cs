@@ -96,6 +96,23 @@ public sealed class TextEditorProviderTests
         Assert.Contains(js.Calls, call => call.Identifier.Contains("createModel"));
     }
 
+    [Fact]
+    public async Task ASecondViewSharesTheModel_AndOnceBothAreClosedTheNextOpenGetsAFreshModel()
+    {
+        _provider.Register(Options<TextFile>("Text", "plaintext"));
+        var factory = _provider.GetFactories<TextFile>().First();
+        var file = new TextFile();
+
+        var first = (ITextEditorData)await factory.CreateEditor(file);
+        var second = (ITextEditorData)await factory.CreateEditor(file);
+        Assert.Same(first.Model, second.Model);
+        await first.DisposeAsync();
+        await second.DisposeAsync();
+        var third = (ITextEditorData)await factory.CreateEditor(file);
+
+        Assert.NotEqual(first.Model.Id, third.Model.Id);
+    }
+
     private static ITextEditorProvider Provider(RecordingJsRuntime js) => new ServiceCollection()
         .AddEditors()
         .AddSingleton<IJsRuntimeProvider>(js)

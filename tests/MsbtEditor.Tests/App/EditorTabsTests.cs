@@ -1,0 +1,102 @@
+using Microsoft.Extensions.DependencyInjection;
+using MsbtEditor.App;
+using MsbtEditor.Core;
+using MsbtEditor.Core.Components.Dialogs;
+using MsbtEditor.Editors;
+using MsbtEditor.Tests.Core;
+
+namespace MsbtEditor.Tests.App;
+
+/// <summary>
+/// One file shown in two split groups: the left tab and its duplicate on the right.
+/// </summary>
+public sealed class EditorTabsTests : IDisposable
+{
+    private readonly TempPathProvider _paths = new();
+    private readonly IServiceScope _scope;
+    private readonly AppStateService _appState;
+    private readonly IEditorService _editors;
+    private readonly FileData _file;
+    private int _prompts;
+
+    public EditorTabsTests()
+    {
+        var services = AppStateTestServices.Create(_paths);
+        services.AddScoped<IDialogStore, DialogStore>();
+        services.AddScoped<IDialogService, DialogService>();
+        services.AddSingleton(Fake<ISystemInteropService>.Create());
+        services.AddSingleton(Fake<ITextEditorProvider>.Create());
+        _scope = services.BuildServiceProvider().CreateScope();
+        _appState = ActivatorUtilities.CreateInstance<AppStateService>(_scope.ServiceProvider);
+        _editors = _scope.ServiceProvider.GetRequiredService<IEditorService>();
+        var dialogs = _scope.ServiceProvider.GetRequiredService<IDialogStore>();
+        dialogs.DialogsChanged += (_, _) =>
+        {
+            if (dialogs.FirstOrDefault(d => d.Type == typeof(MessageDialog)) is { } prompt)
+            {
+                _prompts++;
+                prompt.Reference.Close(DialogButtons.No);
+            }
+        };
+        _file = _scope.ServiceProvider.GetRequiredService<IFileDataFactory>().Create(new VirtualFileStorageProvider("a.bin", [1]));
+    }
+
+    [Fact]
+    public async Task CloseFile_ClosesEveryViewOfTheFile_AskingOnce()
+    {
+        await OpenInTwoGroups();
+        _file.IsModified = true;
+
+        await _appState.CloseFile(_file);
+
+        Assert.Empty(_editors.GetAllUniqueTabs(_file));
+        Assert.Empty(_editors.RootNode.Children.SelectMany(node => node.Tabs?.Tabs ?? []));
+        Assert.Equal(1, _prompts);
+    }
+
+    [Fact]
+    public async Task CloseAllFiles_RedrawsTheGrid_AsOneEmptyGroup()
+    {
+        await OpenInTwoGroups();
+        var redrawn = false;
+        _editors.RootNode.NodeChanged += (_, _) => redrawn = true;
+
+        await _appState.CloseAllFiles();
+
+        Assert.True(redrawn);
+        Assert.Empty(Assert.Single(_editors.RootNode.Children).Tabs!.Tabs);
+    }
+
+    private async Task OpenInTwoGroups()
+    {
+        var tab = new Tab(_file, "tab-a");
+        await _editors.LoadTab(tab, _editors.ActiveTabGroup);
+        await _editors.DuplicateTab(tab, _editors.ActiveTabGroup, SplitDirection.Right);
+        Assert.Equal(2, _editors.RootNode.Children.Count);
+    }
+
+    public void Dispose()
+    {
+        _appState.Dispose();
+        _scope.Dispose();
+        _paths.Dispose();
+    }
+
+    /// <summary>
+    /// A view of a file; its clone is another view under the same id, as a text editor's is.
+    /// </summary>
+    private sealed class Tab(FileData file, string id) : IEditorData
+    {
+        public string Id => id;
+        public TypeWrapper<IEditorComponent> Editor => null!;
+        public IEditorFactory EditorFactory => null!;
+        public FileData File => file;
+        public bool IsModified => file.IsModified;
+        public bool IsReadOnly => false;
+        public event EventHandler? Modified { add { } remove { } }
+        public Task Reload() => Task.CompletedTask;
+        public Task Save() => Task.CompletedTask;
+        public IEditorData Clone() => new Tab(file, id);
+        public ValueTask DisposeAsync() => ValueTask.CompletedTask;
+    }
+}

@@ -38,6 +38,9 @@ public abstract class CompressionWrapper : IStorageProvider, IDisposable
 
     /// <inheritdoc/>
     public void Move(string filePath) => _provider.Move(filePath);
+
+    /// <inheritdoc/>
+    public void Relocate(string filePath) => _provider.Relocate(filePath);
     
     /// <inheritdoc/>
     public void Delete() => _provider.Delete();

@@ -51,11 +51,19 @@ public abstract class FileData : IDisposable
         get => _isModified;
         set
         {
+            var changed = _isModified != value;
             _isModified = value;
             if (value && Parent != null)
                 Parent.IsModified = true;
+            if (changed)
+                ModifiedChanged?.Invoke(this, EventArgs.Empty);
         }
     }
+
+    /// <summary>
+    /// Raised when IsModified changes.
+    /// </summary>
+    public event EventHandler? ModifiedChanged;
 
     /// <summary>
     /// Whether the file is loading its content.
@@ -103,7 +111,12 @@ public abstract class FileData : IDisposable
     /// </summary>
     public Task Rename(string newName)
     {
+        var oldPath = InternalFilePath + "/";
         _storageProvider.Rename(newName);
+        // The files and folders below a renamed folder moved with it on disk; an archive's entries stay where they are.
+        if (this is ContainerFileData container)
+            foreach (var file in container.FindAll(f => f.InternalFilePath.StartsWith(oldPath)))
+                file._storageProvider.Relocate(InternalFilePath + "/" + file.InternalFilePath[oldPath.Length..]);
         MarkParentModified();
         return Task.CompletedTask;
     }

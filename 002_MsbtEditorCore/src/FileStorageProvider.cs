@@ -94,6 +94,9 @@ public sealed class FileStorageProvider : IStorageProvider
         => Move(_fileInfo.Directory == null ? fileName : Path.Combine(_fileInfo.Directory.FullName, fileName));
     
     /// <inheritdoc />
+    public void Relocate(string filePath) => _fileInfo = new FileInfo(filePath);
+
+    /// <inheritdoc />
     public void Move(string filePath)
     {
         CheckDispose();

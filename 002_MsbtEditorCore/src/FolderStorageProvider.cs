@@ -49,6 +49,9 @@ public sealed class FolderStorageProvider : IStorageProvider
         => Move(_directoryInfo.Parent == null ? fileName : Path.Combine(_directoryInfo.Parent.FullName, fileName));
     
     /// <inheritdoc />
+    public void Relocate(string filePath) => _directoryInfo = new DirectoryInfo(filePath);
+
+    /// <inheritdoc />
     public void Move(string filePath)
     {
         CheckDispose();

@@ -48,6 +48,11 @@ public interface IStorageProvider : IDisposable
     void Move(string filePath);
 
     /// <summary>
+    /// Points the provider at filePath, where its file already is because a folder above it was moved.
+    /// </summary>
+    void Relocate(string filePath);
+
+    /// <summary>
     /// Deletes the file.
     /// </summary>
     void Delete();

@@ -80,6 +80,12 @@ public sealed class VirtualFileStorageProvider : IStorageProvider
     }
 
     /// <inheritdoc />
+    public void Relocate(string filePath)
+    {
+        // Nothing is stored on disk, so there is no path to follow.
+    }
+
+    /// <inheritdoc />
     public void Move(string filePath)
     {
         CheckDispose();

@@ -71,6 +71,26 @@ public class ContainerFileDataTests
     }
 
     [Fact]
+    public async Task RenamingAFolder_KeepsTheFilesAndFoldersBelowItReachable()
+    {
+        using var paths = new TempPathProvider();
+        var dir = paths.CreateTempDir().FullName;
+        Directory.CreateDirectory(Path.Combine(dir, "sub", "inner"));
+        File.WriteAllText(Path.Combine(dir, "sub", "inner", "b.msbt"), "b");
+        using var folder = new FolderFileData(new TestLeafFactory(), paths, dir);
+        await folder.Init();
+        var b = folder.Find(f => f.Name == "b.msbt")!;
+
+        await folder.Find(f => f.Name == "sub")!.Rename("sub2");
+        await folder.Find(f => f.Name == "inner")!.Rename("inner2");
+
+        Assert.Equal(dir.Replace('\\', '/') + "/sub2/inner2/b.msbt", b.InternalFilePath);
+        var content = new MemoryStream();
+        await b.Read(content, false);
+        Assert.Equal("b"u8.ToArray(), content.ToArray());
+    }
+
+    [Fact]
     public async Task Save_WritesChildrenThenContainer_OnlyWhenModified()
     {
         using var paths = new TempPathProvider();

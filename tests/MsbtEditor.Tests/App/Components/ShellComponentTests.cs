@@ -81,12 +81,37 @@ public sealed class ShellComponentTests : BunitContext
     {
         using var paths = new TempPathProvider();
         var container = new TestContainer(paths, "box.arc", "a.msbt", "b.msbt");
+        var (list, fileList) = RenderExpandedFileList(paths, container);
+        fileList.FindAll(".file-item")[2].Click();
+
+        Assert.Equal("b.msbt", list.SelectedFile?.Name);
+        Assert.Contains("selected", fileList.FindAll(".file-item")[2].ClassName);
+    }
+
+    [Fact]
+    public async Task FileList_MarksAnEntryAndItsArchiveOnceTheEntryIsModified_AndUnmarksTheSavedEntry()
+    {
+        using var paths = new TempPathProvider();
+        var container = new TestContainer(paths, "box.arc", "a.msbt");
+        var (_, fileList) = RenderExpandedFileList(paths, container);
+        var entry = container.Children.Single();
+
+        entry.IsModified = true;
+        fileList.WaitForAssertion(() => Assert.Equal(2, fileList.FindAll(".label.modified").Count));
+        await entry.Save();
+
+        fileList.WaitForAssertion(() => Assert.Equal("box.arc", fileList.Find(".label.modified").TextContent));
+    }
+
+    private (FileListService, IRenderedComponent<MsbtEditor.App.Components.FileList.FileList>) RenderExpandedFileList(
+        IFilePathProvider paths, ContainerFileData container)
+    {
         var list = new FileListService();
         list.Add(container);
         Services.AddScoped<IFileIconProvider, FileIconProvider>();
         Services.AddScoped<IFileDragDropService, FileDragDropService>();
         Services.AddScoped<IContextMenuService, ContextMenuService>();
-        Services.AddSingleton<IFilePathProvider>(paths);
+        Services.AddSingleton(paths);
         Services.AddSingleton<ISettingsService, SettingsService>();
         Services.AddSettings<FileListSettings>("FileBrowser");
 
@@ -96,11 +121,8 @@ public sealed class ShellComponentTests : BunitContext
             .Add(c => c.FileContextActionProvider, _ => new ContextActionCollection())
             .Add(c => c.CanDrag, true));
         fileList.Find(".expander").Click();
-        fileList.WaitForAssertion(() => Assert.Equal(3, fileList.FindAll(".file-item").Count));
-        fileList.FindAll(".file-item")[2].Click();
-
-        Assert.Equal("b.msbt", list.SelectedFile?.Name);
-        Assert.Contains("selected", fileList.FindAll(".file-item")[2].ClassName);
+        fileList.WaitForAssertion(() => Assert.Equal(container.Children.Count + 1, fileList.FindAll(".file-item").Count));
+        return (list, fileList);
     }
 
     [Fact]

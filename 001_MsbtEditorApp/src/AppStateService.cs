@@ -1724,33 +1724,10 @@ internal sealed class AppStateService : IAppStateService, IDisposable
             return;
         }
 
-        if (modifiedTabs.Count > 0)
+        if (await this.ConfirmCloseTabs(modifiedTabs))
         {
-            DialogButtons result = await _dialogService.ShowMessageDialog("You have unsaved changes. Save files before closing?",
-                StatusType.Warning, DialogButtons.YesNoCancel, true);
-
-            switch (result)
-            {
-                case DialogButtons.Yes:
-                    if (!await this.SaveEditorData(modifiedTabs))
-                    {
-                        return;
-                    }
-                    break;
-                case DialogButtons.No:
-
-                    foreach (IEditorData tab in modifiedTabs)
-                    {
-                        tab.File.IsModified = false;
-                    }
-
-                    break;
-                case DialogButtons.Cancel:
-                    return;
-            }
+            await this._editorService.CloseTabs(foundTabs, tabGroup);
         }
-
-        await this._editorService.CloseTabs(foundTabs, tabGroup);
     }
 
     /// <inheritdoc/>

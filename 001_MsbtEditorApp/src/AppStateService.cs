@@ -304,6 +304,7 @@ internal sealed class AppStateService : IAppStateService, IDisposable
 
         Stopwatch sw = Stopwatch.StartNew();
         FolderFileData? file = null;
+        bool added = false;
 
         // Load selected files
         try
@@ -313,6 +314,7 @@ internal sealed class AppStateService : IAppStateService, IDisposable
             // being initialized.
             if (_fileListService.Add(file))
             {
+                added = true;
                 await file.Init();
             }
             else
@@ -324,7 +326,10 @@ internal sealed class AppStateService : IAppStateService, IDisposable
         {
             _statusService.Set("Failed to load folder");
             await _dialogService.ShowMessageDialog($"Failed to load \"{folderPath}\": {ex.Message}", StatusType.Error, true);
-            // file is still null here when the FolderFileData constructor itself threw.
+            // file is still null here when the FolderFileData constructor itself threw. A folder
+            // the list accepted leaves it again.
+            if (added)
+                _fileListService.Remove(file!);
             file?.Dispose();
             return;
         }

@@ -141,7 +141,7 @@ internal sealed class EditorService : IEditorService, IDisposable
 
     public Task LoadTab(IEditorData tab, IEditorTabGroup tabGroup, bool asPreview = false)
     {
-        return InternalLoadTab(tab, ActiveTabGroup, -1,
+        return InternalLoadTab(tab, tabGroup, -1,
             SplitDirection.None, asPreview);
     }
 
@@ -905,7 +905,7 @@ internal sealed class EditorService : IEditorService, IDisposable
         {
             try
             {
-                Task.Run(tab.DisposeAsync).Wait();
+                Task.Run(() => tab.DisposeAsync().AsTask()).Wait();
             }
             catch {}
         });
@@ -1112,7 +1112,7 @@ internal sealed class EditorService : IEditorService, IDisposable
             // last.
             if (index == _tabs.Count)
             {
-                if (found || PreviewTab is not null)
+                if (PreviewTab is not null)
                 {
                     index--;
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.Buffers;
+using System.Globalization;
 using System.Numerics;
 using MsbtEditor.Core;
 using YamlDotNet.Core;
@@ -15,7 +16,8 @@ internal sealed class NumberYamlConverter<T> : YamlTypeConverter<T> where T : st
 {
     public override void WriteYaml(IEmitter emitter, T value, Type type, ObjectSerializer serializer)
     {
-        // Plain style writes the digits without quotes, so they read back as numbers.
-        emitter.EmitScalar(value.ToString(), ScalarStyle.ForcePlain);
+        // Plain style writes the digits without quotes, and the invariant culture an ASCII sign, so they read back as
+        // numbers.
+        emitter.EmitScalar(value.ToString(null, CultureInfo.InvariantCulture), ScalarStyle.ForcePlain);
     }
 }

@@ -18,6 +18,6 @@ internal sealed class VersionYamlConverter : YamlTypeConverter<Version>
 
     public override void WriteYaml(IEmitter emitter, Version value, Type type, ObjectSerializer serializer)
     {
-        emitter.EmitScalar(value.ToString(3), ScalarStyle.Any);
+        emitter.EmitScalar(value.ToString(value.Build < 0 ? 2 : 3), ScalarStyle.Any);
     }
 }

@@ -103,8 +103,9 @@ public sealed class FileStorageProvider : IStorageProvider
         try
         {
             _lock.Wait();
-            // Refuses to overwrite an existing file.
-            if (File.Exists(filePath))
+            // Refuses to overwrite an existing file. On a case-insensitive file system a name differing only in case
+            // finds the file itself, which is listed under its current name.
+            if (File.Exists(filePath) && !Directory.EnumerateFiles(Path.GetDirectoryName(Path.GetFullPath(filePath))!, Path.GetFileName(filePath)).Contains(_fileInfo.FullName))
                 throw new IOException("File already exists.");
             
             filePath = Path.GetFullPath(filePath);

@@ -58,8 +58,9 @@ public sealed class FolderStorageProvider : IStorageProvider
         try
         {
             _lock.Wait();
-            // Refuses to move onto an existing directory.
-            if (Directory.Exists(filePath))
+            // Refuses to move onto an existing directory. On a case-insensitive file system a name differing only in
+            // case finds the directory itself, which is listed under its current name.
+            if (Directory.Exists(filePath) && !Directory.EnumerateDirectories(Path.GetDirectoryName(Path.GetFullPath(filePath))!, Path.GetFileName(filePath)).Contains(_directoryInfo.FullName))
                 throw new IOException("Target directory already exists.");
             
             filePath = Path.GetFullPath(filePath);

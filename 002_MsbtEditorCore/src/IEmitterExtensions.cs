@@ -159,8 +159,9 @@ public static class IEmitterExtensions
     public static void EmitScalar(this IEmitter emitter, string value, string? anchorName, string? tagName, ScalarStyle style = ScalarStyle.Any)
     {
         // An anchor that is null or empty is dropped. A tag is dropped only when it is null, so an
-        // empty tag string is still wrapped in a TagName.
-        emitter.Emit(new Scalar(string.IsNullOrEmpty(anchorName) ? AnchorName.Empty : new AnchorName(anchorName), tagName == null ? TagName.Empty : new TagName(tagName), value, style, false, false));
+        // empty tag string is still wrapped in a TagName. Without a tag the scalar is implicit, as in
+        // the overload without one.
+        emitter.Emit(new Scalar(string.IsNullOrEmpty(anchorName) ? AnchorName.Empty : new AnchorName(anchorName), tagName == null ? TagName.Empty : new TagName(tagName), value, style, tagName == null, tagName == null));
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -206,37 +207,37 @@ public static class IEmitterExtensions
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static void EmitScalar(this IEmitter emitter, sbyte value)
     {
-        emitter.EmitScalar(value.ToString(), ScalarStyle.ForcePlain);
+        emitter.EmitScalar(value.ToString(CultureInfo.InvariantCulture), ScalarStyle.ForcePlain);
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static void EmitScalar(this IEmitter emitter, sbyte value, string tagName)
     {
-        emitter.EmitScalar(value.ToString(), tagName, ScalarStyle.ForcePlain);
+        emitter.EmitScalar(value.ToString(CultureInfo.InvariantCulture), tagName, ScalarStyle.ForcePlain);
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static void EmitScalar(this IEmitter emitter, sbyte value, string anchorName, string tagName)
     {
-        emitter.EmitScalar(value.ToString(), anchorName, tagName, ScalarStyle.ForcePlain);
+        emitter.EmitScalar(value.ToString(CultureInfo.InvariantCulture), anchorName, tagName, ScalarStyle.ForcePlain);
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static void EmitScalar(this IEmitter emitter, short value)
     {
-        emitter.EmitScalar(value.ToString(), ScalarStyle.ForcePlain);
+        emitter.EmitScalar(value.ToString(CultureInfo.InvariantCulture), ScalarStyle.ForcePlain);
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static void EmitScalar(this IEmitter emitter, short value, string tagName)
     {
-        emitter.EmitScalar(value.ToString(), tagName, ScalarStyle.ForcePlain);
+        emitter.EmitScalar(value.ToString(CultureInfo.InvariantCulture), tagName, ScalarStyle.ForcePlain);
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static void EmitScalar(this IEmitter emitter, short value, string anchorName, string tagName)
     {
-        emitter.EmitScalar(value.ToString(), anchorName, tagName, ScalarStyle.ForcePlain);
+        emitter.EmitScalar(value.ToString(CultureInfo.InvariantCulture), anchorName, tagName, ScalarStyle.ForcePlain);
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -260,19 +261,19 @@ public static class IEmitterExtensions
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static void EmitScalar(this IEmitter emitter, int value)
     {
-        emitter.EmitScalar(value.ToString(), ScalarStyle.ForcePlain);
+        emitter.EmitScalar(value.ToString(CultureInfo.InvariantCulture), ScalarStyle.ForcePlain);
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static void EmitScalar(this IEmitter emitter, int value, string tagName)
     {
-        emitter.EmitScalar(value.ToString(), tagName, ScalarStyle.ForcePlain);
+        emitter.EmitScalar(value.ToString(CultureInfo.InvariantCulture), tagName, ScalarStyle.ForcePlain);
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static void EmitScalar(this IEmitter emitter, int value, string anchorName, string tagName)
     {
-        emitter.EmitScalar(value.ToString(), anchorName, tagName, ScalarStyle.ForcePlain);
+        emitter.EmitScalar(value.ToString(CultureInfo.InvariantCulture), anchorName, tagName, ScalarStyle.ForcePlain);
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -296,19 +297,19 @@ public static class IEmitterExtensions
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static void EmitScalar(this IEmitter emitter, long value)
     {
-        emitter.EmitScalar(value.ToString(), ScalarStyle.ForcePlain);
+        emitter.EmitScalar(value.ToString(CultureInfo.InvariantCulture), ScalarStyle.ForcePlain);
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static void EmitScalar(this IEmitter emitter, long value, string tagName)
     {
-        emitter.EmitScalar(value.ToString(), tagName, ScalarStyle.ForcePlain);
+        emitter.EmitScalar(value.ToString(CultureInfo.InvariantCulture), tagName, ScalarStyle.ForcePlain);
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static void EmitScalar(this IEmitter emitter, long value, string anchorName, string tagName)
     {
-        emitter.EmitScalar(value.ToString(), anchorName, tagName, ScalarStyle.ForcePlain);
+        emitter.EmitScalar(value.ToString(CultureInfo.InvariantCulture), anchorName, tagName, ScalarStyle.ForcePlain);
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]

@@ -14,8 +14,7 @@ public sealed class VersionJsonConverter : JsonConverter<Version>
 
     public override void Write(Utf8JsonWriter writer, Version value, JsonSerializerOptions options)
     {
-        // Writes only major.minor.build and drops the revision. ToString(3) throws when no build
-        // number is set.
-        writer.WriteStringValue(value.ToString(3));
+        // Writes every part the version has, so it reads back the same.
+        writer.WriteStringValue(value.ToString());
     }
 }

@@ -97,9 +97,12 @@ public sealed class VirtualFileStorageProvider : IStorageProvider
     public void Delete()
     {
         CheckDispose();
-        // Deleting leaves an empty buffer. Name is kept and later reads return no bytes.
+        // Deleting leaves an empty buffer. Name is kept and later reads return no bytes. Waits for
+        // any open stream to be released first.
+        _lock.Wait();
         _data.Dispose();
         _data = new MemoryStream();
+        _lock.Release();
     }
 
     /// <inheritdoc />

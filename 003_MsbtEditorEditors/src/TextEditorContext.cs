@@ -98,12 +98,12 @@ namespace MsbtEditor.Editors
         {
             // The range runs from the line above the cursor back by lineCount lines, so its end
             // lies before its start; with the cursor on line 10 and a count of 3 it spans lines 9
-            // to 6.
+            // to 7.
             return _model.GetValueInRange(new Range
             {
                 StartLineNumber   = _position.LineNumber - 1,
                 StartColumn       = 0,
-                EndLineNumber     = (_position.LineNumber - 1) - lineCount,
+                EndLineNumber     = _position.LineNumber - lineCount,
                 EndColumn         = int.MaxValue
             }, EndOfLinePreference.TextDefined);
         }
@@ -114,13 +114,12 @@ namespace MsbtEditor.Editors
         /// <param name="lineCount">The amount of lines after the current position to get.</param>
         public virtual Task<string> GetContentAfterLine(int lineCount)
         {
-            // With the cursor on line 10 and a count of 3 this spans lines 11 to 14, one more line
-            // than the count.
+            // With the cursor on line 10 and a count of 3 this spans lines 11 to 13.
             return _model.GetValueInRange(new Range
             {
                 StartLineNumber   = _position.LineNumber + 1,
                 StartColumn       = 0,
-                EndLineNumber     = (_position.LineNumber + 1) + lineCount,
+                EndLineNumber     = _position.LineNumber + lineCount,
                 EndColumn         = int.MaxValue
             }, EndOfLinePreference.TextDefined);
         }

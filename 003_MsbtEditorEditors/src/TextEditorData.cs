@@ -33,8 +33,8 @@ namespace MsbtEditor.Editors
         private readonly StateHandle<bool>                   _modified      = new(false);
         private readonly StateHandle<bool>                   _firstOpen     = new(true);
         /// <summary>
-        /// Not copied by the copy constructor, so a clone starts writable even if this instance
-        /// failed to load.
+        /// Copied by the copy constructor, so a clone of an instance that failed to load is not
+        /// writable over the error text either.
         /// </summary>
         private          bool                                _readOnly      = false;
 
@@ -81,6 +81,7 @@ namespace MsbtEditor.Editors
             _disposeData   = data._disposeData;
             _modified  = data._modified;
             _firstOpen = data._firstOpen;
+            _readOnly  = data._readOnly;
             Id         = data.Id;
             EditorFactory = data.EditorFactory;
             Model         = data.Model;

@@ -242,9 +242,8 @@ internal sealed class BcsvFileDataProvider : IFileDataProvider
                 }
                 else if (currentRow is not null)
                 {
-                    // Splitting on every ':' means a string value that contains a colon produces
-                    // more than two parts and is rejected.
-                    var pair = line.Split(':');
+                    // Splitting at the first ':' only keeps a colon inside a string value.
+                    var pair = line.Split(':', 2);
                     if (pair.Length != 2)
                     {
                         throw new InvalidDataException($"Failed to parse entry data in line {lineIndex}.");

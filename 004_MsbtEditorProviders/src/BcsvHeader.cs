@@ -109,15 +109,13 @@ public sealed class BcsvHeader
         {
             return false;
         }
-        var text = str[(index + 1)..].Trim();
+        var text = str.Trim()[(index + 1)..].Trim();
         if (!text.StartsWith("string"))
         {
             return false;
         }
-        // int.Parse throws on a suffix such as "strings", so this Try method can throw instead of
-        // returning false.
-        length = int.Parse(text[6..]);
-        return true;
+        // A suffix without a number, such as "strings", gives no length.
+        return int.TryParse(text[6..], out length);
     }
 
     private static bool TryGetDataTypeFromName(string str, out BcsvDataType dataType, out int length)
@@ -129,11 +127,11 @@ public sealed class BcsvHeader
         {
             return false;
         }
-        var typeName = str[(index + 1)..].Trim();
-        if (typeName.StartsWith("string"))
+        var typeName = str.Trim()[(index + 1)..].Trim();
+        // A bare "string" suffix carries no length and is read as a type name below.
+        if (typeName.StartsWith("string") && int.TryParse(typeName[6..], out length))
         {
             dataType = BcsvDataType.String;
-            length = int.Parse(typeName[6..]);
             return true;
         }
         // This name form maps to Crc32 with length 0.

@@ -118,13 +118,13 @@ internal sealed partial class BtxtTextEditorContent : ITextEditorContent
         // Write last message
         if (currentLabel is not null)
         {
-            // Only the last message loses one trailing newline; the others keep the newline
-            // written after them by Load, so "Hi" followed by a blank line is saved as "Hi\n".
+            // The line reader already dropped the newline written after it by Load, as for the
+            // others, so "Hi" followed by a blank line is saved as "Hi\n".
             var message = currentMessage.ToString();
             btxtFile.Entries.Add(new BtxtFileData.TextEntry
             {
                 Label = currentLabel,
-                Content = message.EndsWith('\n') ? message[..^1] : message
+                Content = message
             });
         }
 

@@ -310,7 +310,7 @@ namespace MsbtEditor.Providers
 
             var afterLineNumber = context.LineNumber + 1;
             var lineCount = await context.GetLineCount();
-            while (afterLineNumber < lineCount)
+            while (afterLineNumber <= lineCount)
             {
                 var content = await context.GetLineContent(afterLineNumber);
                 var match = AttributeValueRegex().Match(content);

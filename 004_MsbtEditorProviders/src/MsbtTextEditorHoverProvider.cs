@@ -117,7 +117,7 @@ namespace MsbtEditor.Providers
         [GeneratedRegex(@"\{\{(?:\s*/)?\s*([A-Za-z0-9_\-.]+(?::[A-Za-z0-9_\-.]+)?)(?:\s+[A-Za-z0-9_\-.]+=""[^""]*"")*\s+[A-Za-z0-9_\-.]+$")]
         private static partial Regex TagArgRegex();
 
-        [GeneratedRegex(@"\{\{(?:\s*/)?\s*([A-Za-z0-9_\-.]+(?::[A-Za-z0-9_\-.]+)?)(?:\s+[A-Za-z0-9_\-.]+=""[^""]*"")*\s+([A-Za-z0-9_\-.]+)=""[^""]?$")]
+        [GeneratedRegex(@"\{\{(?:\s*/)?\s*([A-Za-z0-9_\-.]+(?::[A-Za-z0-9_\-.]+)?)(?:\s+[A-Za-z0-9_\-.]+=""[^""]*"")*\s+([A-Za-z0-9_\-.]+)=""[^""]*$")]
         private static partial Regex TagArgValueRegex();
     }
 }

@@ -8,7 +8,8 @@ using MsbtEditor.Tests.Core;
 namespace MsbtEditor.Tests.App;
 
 /// <summary>
-/// One file shown in two split groups: the left tab and its duplicate on the right.
+/// One file shown in two split groups: the left tab and its duplicate on the right; and a folder
+/// opened into the file list.
 /// </summary>
 public sealed class EditorTabsTests : IDisposable
 {
@@ -65,6 +66,29 @@ public sealed class EditorTabsTests : IDisposable
 
         Assert.True(redrawn);
         Assert.Empty(Assert.Single(_editors.RootNode.Children).Tabs!.Tabs);
+    }
+
+    [Fact]
+    public async Task LoadTab_IntoAGroupThatIsNotActive_OpensThere()
+    {
+        await OpenInTwoGroups();
+        var other = _editors.RootNode.Children.Select(node => node.Tabs!).Single(group => group != _editors.ActiveTabGroup);
+
+        await _editors.LoadTab(new Tab(_file, "tab-b"), other);
+
+        Assert.Contains(other.Tabs, tab => tab.Id == "tab-b");
+    }
+
+    [Fact]
+    public async Task LoadFolder_WhoseFileFailsToLoad_ShowsTheErrorAndLeavesTheFileList()
+    {
+        var folder = _paths.CreateTempDir().FullName;
+        File.CreateSymbolicLink(Path.Combine(folder, "gone.msbt"), Path.Combine(folder, "missing.msbt"));
+
+        await _appState.LoadFolder(folder);
+
+        Assert.Equal(1, _prompts);
+        Assert.Empty(_scope.ServiceProvider.GetRequiredService<IFileListService>().Files);
     }
 
     private async Task OpenInTwoGroups()

@@ -113,6 +113,22 @@ public sealed class TextEditorProviderTests
         Assert.NotEqual(first.Model.Id, third.Model.Id);
     }
 
+    [Fact]
+    public async Task AViewOpenedAfterAFailedReload_IsReadOnlyOverTheErrorText()
+    {
+        var content = new Content(false);
+        _provider.Register(new TextEditorOptions<TextFile> { DisplayName = "Text", Language = "plaintext", Factory = _ => content });
+        var factory = _provider.GetFactories<TextFile>().First();
+        var file = new TextFile();
+        var first = await factory.CreateEditor(file);
+        content.Fails = true;
+        await Assert.ThrowsAsync<IOException>(first.Reload);
+
+        var second = await factory.CreateEditor(file);
+
+        Assert.True(second.IsReadOnly);
+    }
+
     private static ITextEditorProvider Provider(RecordingJsRuntime js) => new ServiceCollection()
         .AddEditors()
         .AddSingleton<IJsRuntimeProvider>(js)
@@ -138,7 +154,8 @@ public sealed class TextEditorProviderTests
     private sealed class Content(bool readOnly) : ITextEditorContent
     {
         public bool IsReadOnly => readOnly;
-        public Task<string> Load() => Task.FromResult("text");
+        public bool Fails { get; set; }
+        public Task<string> Load() => Fails ? throw new IOException("broken") : Task.FromResult("text");
         public Task Save(string content) => Task.CompletedTask;
     }
 

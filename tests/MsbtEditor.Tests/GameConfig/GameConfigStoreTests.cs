@@ -1,6 +1,9 @@
+using Bunit;
 using Microsoft.Extensions.DependencyInjection;
 using MsbtEditor.App;
+using MsbtEditor.App.Components.Dialogs.GameConfig;
 using MsbtEditor.Core;
+using MsbtEditor.Core.Components.Dialogs;
 using MsbtEditor.Providers;
 using MsbtEditor.Tests.Core;
 
@@ -86,17 +89,7 @@ public sealed class GameConfigStoreTests : IDisposable
     [Fact]
     public async Task UpdateAppearsOnStartAfterTheRemoteCopyChanges()
     {
-        await Service.Load(await Download("example-base"));
-        _provider.GetRequiredService<ISettingsProvider<GameConfigSettings>>().Update(settings => settings.CheckOnStart = true);
-        _files["gcf-index.json"] = _files["gcf-index.json"].Replace(
-            "\"version\": \"1\", \"url\": \"example-base.yaml\"", "\"version\": \"2\", \"url\": \"example-base.yaml\"");
-        _files["example-base.yaml"] = _files["example-base.yaml"].Replace("ExampleKey", "UpdatedKey");
-
-        Restart();
-        var entry = Service.CurrentEntry;
-        for (var i = 0; i < 100 && !entry.UpdateAvailable; i++)
-            await Task.Delay(50);
-        Assert.True(entry.UpdateAvailable);
+        var entry = await EntryWithAnUpdate();
 
         var reloadRequired = false;
         Service.ReloadRequired += (_, _) => reloadRequired = true;
@@ -104,6 +97,37 @@ public sealed class GameConfigStoreTests : IDisposable
         Assert.False(entry.UpdateAvailable);
         Assert.True(reloadRequired);
         Assert.Equal(["UpdatedKey"], Store.Build(entry).Configs.Get<BymlConfig>("Byml").Single().Hashes);
+    }
+
+    [Fact]
+    public async Task FailedUpdate_ShowsTheError_AndTheEntryStopsDownloading()
+    {
+        var entry = await EntryWithAnUpdate();
+        _files.Remove("example-base.yaml");
+        using var context = new BunitContext();
+        context.Services.AddSingleton(_provider.GetRequiredService<IGameConfigStore>());
+        context.Services.AddSingleton(Service);
+        context.Services.AddSingleton(Fake<IAppInfo>.Create());
+        context.Services.AddSingleton(Fake<IAppStateService>.Create());
+        context.Services.AddSingleton(Fake<ISystemInteropService>.Create());
+        context.Services.AddScoped<IDialogStore, DialogStore>();
+        context.Services.AddScoped<IDialogService, DialogService>();
+        var dialogs = context.Services.GetRequiredService<IDialogStore>();
+        var errors = 0;
+        dialogs.DialogsChanged += (_, _) =>
+        {
+            if (dialogs.FirstOrDefault(d => d.Type == typeof(MessageDialog)) is { } error)
+            {
+                errors++;
+                error.Reference.Close(DialogButtons.Ok);
+            }
+        };
+        var item = context.Render<GameConfigEntry>(p => p.Add(e => e.Entry, entry));
+
+        await item.Find("button[title=Update]").ClickAsync(new());
+
+        item.WaitForAssertion(() => Assert.Contains("Update available", item.Markup));
+        Assert.Equal(1, errors);
     }
 
     [Fact]
@@ -175,6 +199,22 @@ public sealed class GameConfigStoreTests : IDisposable
     {
         await Store.Download((await Store.FetchRemote()).Single(entry => entry.Id == id));
         return Store.Entries.Single(entry => entry.Id == id);
+    }
+
+    private async Task<IGameConfigEntry> EntryWithAnUpdate()
+    {
+        await Service.Load(await Download("example-base"));
+        _provider.GetRequiredService<ISettingsProvider<GameConfigSettings>>().Update(settings => settings.CheckOnStart = true);
+        _files["gcf-index.json"] = _files["gcf-index.json"].Replace(
+            "\"version\": \"1\", \"url\": \"example-base.yaml\"", "\"version\": \"2\", \"url\": \"example-base.yaml\"");
+        _files["example-base.yaml"] = _files["example-base.yaml"].Replace("ExampleKey", "UpdatedKey");
+
+        Restart();
+        var entry = Service.CurrentEntry;
+        for (var i = 0; i < 100 && !entry.UpdateAvailable; i++)
+            await Task.Delay(50);
+        Assert.True(entry.UpdateAvailable);
+        return entry;
     }
 
     private void Restart()

@@ -28,6 +28,7 @@ public class ContextMenuContainer : ComponentBase
         builder.AddAttribute(1, "class", "container");
         builder.AddAttribute(2, CssScope);
 
+        var rendered = false;
         for (var i = 0; i < Groups.Length; i++)
         {
             var group = Groups[i];
@@ -38,9 +39,10 @@ public class ContextMenuContainer : ComponentBase
             if (actions.Length == 0)
                 continue;
 
-            // A separator precedes every rendered group whose index is above 0.
-            if (i > 0)
+            // A separator precedes every rendered group but the first.
+            if (rendered)
                 builder.AddMarkupContent(3, "<hr " + CssScope + ">");
+            rendered = true;
 
             foreach (var action in actions)
             {

@@ -23,6 +23,7 @@ public class EditorTabList : ComponentBase, IAsyncDisposable
     [Inject] private IFileDragDropService FileDragDropService { get; set; }
     [Inject] private IEditorService EditorService { get; set; }
     [Inject] private IAppStateService AppStateService { get; set; }
+    [Inject] private IDialogService DialogService { get; set; }
 
 
     private ElementReference _tabList;
@@ -173,7 +174,7 @@ public class EditorTabList : ComponentBase, IAsyncDisposable
 
     /// <summary>
     /// A dropped file takes precedence over a dragged tab. A tab move needs both the tab and its
-    /// source group. The drag state is cleared only after the load or move has completed.
+    /// source group. The drag state is cleared once the load or move has completed or failed.
     /// </summary>
     private async void OnTabDropped(int index)
     {
@@ -198,7 +199,11 @@ public class EditorTabList : ComponentBase, IAsyncDisposable
 
             FileDragDropService.Clear();
         }
-        catch { }
+        catch (Exception ex)
+        {
+            FileDragDropService.Clear();
+            await DialogService.ShowMessageDialog($"Failed to drop tab: {ex.Message}", StatusType.Error);
+        }
     }
 
     public ValueTask DisposeAsync()

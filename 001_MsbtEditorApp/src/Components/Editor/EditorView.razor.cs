@@ -25,6 +25,7 @@ public class EditorView : ComponentBase, IDisposable
     [Inject] private IFileDragDropService FileDragDropService { get; set; }
     [Inject] private IEditorService EditorService { get; set; }
     [Inject] private IAppStateService AppStateService { get; set; }
+    [Inject] private IDialogService DialogService { get; set; }
 
 
     private ElementReference _tabListActions;
@@ -250,7 +251,11 @@ public class EditorView : ComponentBase, IDisposable
 
             FileDragDropService.Clear();
         }
-        catch { }
+        catch (Exception ex)
+        {
+            FileDragDropService.Clear();
+            await DialogService.ShowMessageDialog($"Failed to drop tab: {ex.Message}", StatusType.Error);
+        }
     }
 
     private void OnTabListActionsClicked()

@@ -55,6 +55,9 @@ public partial class TextEditor : IEditorComponent, IAsyncDisposable
             return;
 
         _jsModule = await JsRuntime.InvokeAsync<IJSObjectReference>("import", "./_content/MsbtEditor.Editors/Components/TextEditor/TextEditor.razor.js");
+        // The editor may have initialised while the module was loading; its UpdateContent then
+        // returned early and runs here instead.
+        await UpdateContent();
     }
 
     public async Task Focus()

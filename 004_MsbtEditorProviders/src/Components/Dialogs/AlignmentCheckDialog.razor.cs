@@ -24,7 +24,7 @@ public partial class AlignmentCheckDialog: IDisposable
         var token = _cancellationTokenSource.Token;
 
         Task.Run(
-            () =>
+            async () =>
             {
                 try
                 {
@@ -32,6 +32,7 @@ public partial class AlignmentCheckDialog: IDisposable
                     // itself; a cancelled or faulted wait leaves _infos null, so the loading bar
                     // stays.
                     var task = File.CheckAlignment().WaitAsync(token);
+                    await ((Task)task).ConfigureAwait(ConfigureAwaitOptions.SuppressThrowing);
                     if (token.IsCancellationRequested || !task.IsCompletedSuccessfully)
                         return;
 

@@ -1,3 +1,4 @@
+using Bunit;
 using MsbtEditor.Core;
 using MsbtEditor.Providers;
 using MsbtEditor.Providers.Components.Dialogs;
@@ -85,6 +86,26 @@ public class ArchiveJobTests
         var infos = await ((IAlignedContainerFileData)archive).CheckAlignment();
         Assert.False(infos.Single(info => info.Name.EndsWith("b.bin")).IsValid);
         Assert.True(infos.Single(info => info.Name.EndsWith("a.txt")).IsValid);
+    }
+
+    [Fact]
+    public void CheckAlignmentDialog_ShowsTheResultOfACheckThatTakesAWhile()
+    {
+        using var env = new ArchiveEnvironment();
+        using var context = new BunitContext();
+
+        var dialog = context.Render<AlignmentCheckDialog>(p => p.Add(d => d.File, new SlowCheck((IAlignedContainerFileData)env.Open("sarc"))));
+
+        dialog.WaitForAssertion(() => Assert.Contains("1 / 2 alignments match.", dialog.Markup));
+    }
+
+    private sealed class SlowCheck(IAlignedContainerFileData archive) : IAlignedContainerFileData
+    {
+        public async Task<List<AeonSake.NintendoTools.FileFormats.AlignmentInfo>> CheckAlignment()
+        {
+            await Task.Delay(100);
+            return await archive.CheckAlignment();
+        }
     }
 
     [Theory]

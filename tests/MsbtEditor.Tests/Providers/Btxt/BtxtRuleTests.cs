@@ -19,6 +19,17 @@ public sealed class BtxtRuleTests
     }
 
     [Fact]
+    public async Task EntriesEndingInANewline_LastOneIncluded_SaveUnchanged()
+    {
+        var bytes = BtxtTestFiles.Btxt(1, 10, ("GUI_A", "Hi\n"), ("GUI_B", "Yo\n"));
+        var (file, content) = BtxtTestFiles.Open(bytes);
+
+        await content.Save(await content.Load());
+
+        Assert.Equal(bytes, await FileBytes.Read(file, true));
+    }
+
+    [Fact]
     public void OtherMagic_IsNotDetectedAsBtxt()
     {
         var bytes = "TEXT\0\0\0\0"u8.ToArray();

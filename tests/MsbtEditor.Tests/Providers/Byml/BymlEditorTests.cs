@@ -1,3 +1,4 @@
+using System.Globalization;
 using AeonSake.NintendoTools.FileFormats.Byml;
 using MsbtEditor.Providers;
 using YamlDotNet.Core;
@@ -34,6 +35,24 @@ public class BymlEditorTests
         var stored = new BymlFileReader().Read(new MemoryStream(await FileBytes.Read(file, true)));
         var parameters = (BymlDictionary)((BymlDictionary)stored.RootNode)["params"];
         Assert.Equal(2.5f, ((BymlSingleValue)parameters[BymlTestFiles.Hash(BymlTestFiles.HashedName)]).Value);
+    }
+
+    [Fact]
+    public async Task NegativeValue_ReopensWithAnAsciiMinus_WhereTheCultureWritesAnother()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("sv-SE");
+        try
+        {
+            var file = BymlTestFiles.Open(BymlTestFiles.Sample());
+            await new BymlYamlTextEditorContent(file).Save((await new BymlYamlTextEditorContent(file).Load()).Replace("!s32 3", "!s32 -3"));
+
+            Assert.Contains("count: !s32 -3", await new BymlYamlTextEditorContent(file).Load());
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

@@ -33,6 +33,7 @@ public class MsbtEditorAidTests : BunitContext
     [InlineData("Hi {{co", "lor name=\"red\"}}", "color", "Text color")]
     [InlineData("{{size:bi", "g percent=\"1\"}}", "big", "Large text")]
     [InlineData("{{color na", "me=\"red\"}}", "name", "Color name")]
+    [InlineData("{{color name=\"bl", "ue\"}}", "blue", "Cool color")]
     public async Task Hover_OnTagTypeOrArgument_ShowsDescription(string before, string after, string word, string description)
     {
         var provider = new MsbtTextEditorHoverProvider(new FixedConfigProvider<MsbtConfig>(MsbtTestFiles.Config()));

@@ -34,7 +34,7 @@ internal static class MsbtTestFiles
             DataType: u16
             ValueMap:
               0: {Name: red}
-              1: {Name: blue}
+              1: {Name: blue, Description: Cool color}
         - Name: size
           Description: Text size
           Group: 0

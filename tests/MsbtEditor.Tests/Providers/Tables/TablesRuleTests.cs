@@ -1,3 +1,4 @@
+using AeonSake.NintendoTools.FileFormats.Bcsv;
 using MsbtEditor.Core;
 using MsbtEditor.Providers;
 
@@ -21,6 +22,7 @@ public sealed class TablesRuleTests
     [InlineData("L.mmh3|mmh3", "L: \"Gold\"")]
     [InlineData("L.mmh3|mmh3", "L: \"0x0000BEEF\"")]
     [InlineData("M string8|str|8", "M: \"Hi\"")]
+    [InlineData("M string8|str|8", "M: \"a:b\"")]
     [InlineData("N.u8[]|u8[]|3", "N: 0x0102FF")]
     public async Task BcsvColumnOfEachType_SavesAndReopensUnchanged(string header, string value)
     {
@@ -30,6 +32,16 @@ public sealed class TablesRuleTests
         await content.Save(text);
 
         Assert.Equal(text, (await TablesTestFiles.OpenBcsv(await FileBytes.Read(file, true)).Content.Load()).ReplaceLineEndings("\n"));
+    }
+
+    [Fact]
+    public void BcsvConfigColumnNamedWithABareStringSuffix_IsAStringColumn()
+    {
+        var config = new BcsvConfig { Headers = [new() { Name = "Note string" }] };
+
+        config.Validate(string.Empty);
+
+        Assert.Equal(BcsvDataType.String, config.ColumnMap["Note string"].DataType);
     }
 
     [Theory]

@@ -79,7 +79,15 @@ public partial class GameConfigEntry : ComponentBase, IDisposable
                     // The flag is rendered before the update call so the spinner shows during it.
                     _downloading = true;
                     await InvokeAsync(StateHasChanged);
-                    await GameConfigStore.Update(entry);
+                    try
+                    {
+                        await GameConfigStore.Update(entry);
+                    }
+                    catch (Exception ex)
+                    {
+                        await DialogService.ShowMessageDialog($"Failed to update game config: {ex.Message}", StatusType.Error);
+                    }
+
                     _downloading = false;
                     await InvokeAsync(StateHasChanged);
                 },

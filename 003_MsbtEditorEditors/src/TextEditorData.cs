@@ -140,6 +140,10 @@ namespace MsbtEditor.Editors
         /// <inheritdoc />
         public async Task Save()
         {
+            // After a failed load the model holds the error text, not the file's content.
+            if (_readOnly)
+                throw new InvalidOperationException("The file failed to load; reload it before saving.");
+
             // Content is always saved with LF line endings, whatever the model uses.
             var content = await Model.GetValue(EndOfLinePreference.LF, false);
             await _editorContent.Save(content);

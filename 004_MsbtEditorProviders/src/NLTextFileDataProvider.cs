@@ -122,8 +122,8 @@ internal sealed partial class NLTextTextEditorContent : ITextEditorContent
         if (hasSeparator)
         {
             var val = sb.ToString();
-            // A single trailing newline is removed from the last string only.
-            strings.Add(val.EndsWith('\n') ? val[..^1] : val);
+            // The line reader already dropped the newline written after the last string by Load.
+            strings.Add(val);
         }
 
         for (var i = 0; i < strings.Count; i++)

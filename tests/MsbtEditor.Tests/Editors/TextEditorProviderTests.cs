@@ -114,7 +114,7 @@ public sealed class TextEditorProviderTests
     }
 
     [Fact]
-    public async Task AViewOpenedAfterAFailedReload_IsReadOnlyOverTheErrorText()
+    public async Task AfterAFailedReload_ASecondViewIsReadOnly_AndNeitherSavesTheErrorText()
     {
         var content = new Content(false);
         _provider.Register(new TextEditorOptions<TextFile> { DisplayName = "Text", Language = "plaintext", Factory = _ => content });
@@ -127,6 +127,7 @@ public sealed class TextEditorProviderTests
         var second = await factory.CreateEditor(file);
 
         Assert.True(second.IsReadOnly);
+        await Assert.ThrowsAsync<InvalidOperationException>(first.Save);
     }
 
     private static ITextEditorProvider Provider(RecordingJsRuntime js) => new ServiceCollection()

@@ -57,6 +57,17 @@ public sealed class TablesRuleTests
     }
 
     [Fact]
+    public async Task NLTextStringsEndingInANewline_LastOneIncluded_SaveUnchanged()
+    {
+        var bytes = TablesTestFiles.NLText(1, "A\n", "B\n");
+        var (file, content) = TablesTestFiles.OpenNLText("test.txt", bytes);
+
+        await content.Save(await content.Load());
+
+        Assert.Equal(bytes, await FileBytes.Read(file, true));
+    }
+
+    [Fact]
     public void NLTextOpenedTwiceOnTheUiThread_SecondOpenIsNotBlockedForeverByTheFirst()
     {
         var path = Path.Combine(Directory.CreateTempSubdirectory("tables").FullName, "test.nltxt");

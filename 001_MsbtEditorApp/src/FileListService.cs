@@ -105,7 +105,7 @@ internal sealed class FileListService : IFileListService
         SelectionChanged?.Invoke(this, EventArgs.Empty);
     }
 
-    public bool Contains(FileData file) => _files.ContainsKey(file.InternalFilePath);
+    public bool Contains(FileData file) => _files.TryGetValue(file.InternalFilePath, out var listed) && listed == file;
 
     /// <summary>
     /// The file need not be in the list; selection is not checked against it.

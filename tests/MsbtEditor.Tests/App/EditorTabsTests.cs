@@ -8,8 +8,8 @@ using MsbtEditor.Tests.Core;
 namespace MsbtEditor.Tests.App;
 
 /// <summary>
-/// One file shown in two split groups: the left tab and its duplicate on the right; and a folder
-/// opened into the file list.
+/// One file shown in two split groups: the left tab and its duplicate on the right; and files and
+/// folders opened into the file list.
 /// </summary>
 public sealed class EditorTabsTests : IDisposable
 {
@@ -89,6 +89,21 @@ public sealed class EditorTabsTests : IDisposable
 
         Assert.Equal(1, _prompts);
         Assert.Empty(_scope.ServiceProvider.GetRequiredService<IFileListService>().Files);
+    }
+
+    [Fact]
+    public async Task LoadFiles_OfAFileAlreadyListed_KeepsTheListedOneSelected()
+    {
+        var path = Path.Combine(_paths.CreateTempDir().FullName, "a.bin");
+        File.WriteAllBytes(path, [1]);
+        var list = _scope.ServiceProvider.GetRequiredService<IFileListService>();
+        await _appState.LoadFiles(path);
+        var listed = Assert.Single(list.Files);
+
+        await _appState.LoadFiles(path);
+
+        Assert.Same(listed, Assert.Single(list.Files));
+        Assert.Same(listed, list.SelectedFile);
     }
 
     private async Task OpenInTwoGroups()

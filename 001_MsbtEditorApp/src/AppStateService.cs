@@ -304,7 +304,6 @@ internal sealed class AppStateService : IAppStateService, IDisposable
 
         Stopwatch sw = Stopwatch.StartNew();
         FolderFileData? file = null;
-        bool added = false;
 
         // Load selected files
         try
@@ -314,7 +313,6 @@ internal sealed class AppStateService : IAppStateService, IDisposable
             // being initialized.
             if (_fileListService.Add(file))
             {
-                added = true;
                 await file.Init();
             }
             else
@@ -328,8 +326,8 @@ internal sealed class AppStateService : IAppStateService, IDisposable
             await _dialogService.ShowMessageDialog($"Failed to load \"{folderPath}\": {ex.Message}", StatusType.Error, true);
             // file is still null here when the FolderFileData constructor itself threw. A folder
             // the list accepted leaves it again.
-            if (added)
-                _fileListService.Remove(file!);
+            if (file != null && _fileListService.Contains(file))
+                _fileListService.Remove(file);
             file?.Dispose();
             return;
         }

@@ -1,6 +1,7 @@
 using Microsoft.Extensions.DependencyInjection;
 using MsbtEditor.App;
 using MsbtEditor.Core;
+using MsbtEditor.Core.Components.Dialogs;
 
 namespace MsbtEditor.Tests.App;
 
@@ -41,4 +42,24 @@ internal static class AppStateTestServices
         services.AddSingleton(Fake<IBrowserContextService>.Create());
         return services;
     }
+}
+
+/// <summary>
+/// Answers each message dialog with the given button as soon as it opens, and counts them.
+/// </summary>
+internal sealed class MessageAnswers
+{
+    public MessageAnswers(IDialogStore dialogs, DialogButtons answer)
+    {
+        dialogs.DialogsChanged += (_, _) =>
+        {
+            if (dialogs.FirstOrDefault(d => d.Type == typeof(MessageDialog)) is { } message)
+            {
+                Count++;
+                message.Reference.Close(answer);
+            }
+        };
+    }
+
+    public int Count { get; private set; }
 }

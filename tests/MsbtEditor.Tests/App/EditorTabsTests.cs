@@ -1,7 +1,6 @@
 using Microsoft.Extensions.DependencyInjection;
 using MsbtEditor.App;
 using MsbtEditor.Core;
-using MsbtEditor.Core.Components.Dialogs;
 using MsbtEditor.Editors;
 using MsbtEditor.Tests.Core;
 
@@ -18,7 +17,7 @@ public sealed class EditorTabsTests : IDisposable
     private readonly AppStateService _appState;
     private readonly IEditorService _editors;
     private readonly FileData _file;
-    private int _prompts;
+    private readonly MessageAnswers _prompts;
 
     public EditorTabsTests()
     {
@@ -30,15 +29,7 @@ public sealed class EditorTabsTests : IDisposable
         _scope = services.BuildServiceProvider().CreateScope();
         _appState = ActivatorUtilities.CreateInstance<AppStateService>(_scope.ServiceProvider);
         _editors = _scope.ServiceProvider.GetRequiredService<IEditorService>();
-        var dialogs = _scope.ServiceProvider.GetRequiredService<IDialogStore>();
-        dialogs.DialogsChanged += (_, _) =>
-        {
-            if (dialogs.FirstOrDefault(d => d.Type == typeof(MessageDialog)) is { } prompt)
-            {
-                _prompts++;
-                prompt.Reference.Close(DialogButtons.No);
-            }
-        };
+        _prompts = new MessageAnswers(_scope.ServiceProvider.GetRequiredService<IDialogStore>(), DialogButtons.No);
         _file = _scope.ServiceProvider.GetRequiredService<IFileDataFactory>().Create(new VirtualFileStorageProvider("a.bin", [1]));
     }
 
@@ -52,7 +43,7 @@ public sealed class EditorTabsTests : IDisposable
 
         Assert.Empty(_editors.GetAllUniqueTabs(_file));
         Assert.Empty(_editors.RootNode.Children.SelectMany(node => node.Tabs?.Tabs ?? []));
-        Assert.Equal(1, _prompts);
+        Assert.Equal(1, _prompts.Count);
     }
 
     [Fact]
@@ -87,7 +78,7 @@ public sealed class EditorTabsTests : IDisposable
 
         await _appState.LoadFolder(folder);
 
-        Assert.Equal(1, _prompts);
+        Assert.Equal(1, _prompts.Count);
         Assert.Empty(_scope.ServiceProvider.GetRequiredService<IFileListService>().Files);
     }
 

@@ -3,7 +3,7 @@ using Microsoft.Extensions.DependencyInjection;
 using MsbtEditor.App;
 using MsbtEditor.App.Components.Dialogs.GameConfig;
 using MsbtEditor.Core;
-using MsbtEditor.Core.Components.Dialogs;
+using MsbtEditor.Tests.App;
 using MsbtEditor.Providers;
 using MsbtEditor.Tests.Core;
 
@@ -112,22 +112,13 @@ public sealed class GameConfigStoreTests : IDisposable
         context.Services.AddSingleton(Fake<ISystemInteropService>.Create());
         context.Services.AddScoped<IDialogStore, DialogStore>();
         context.Services.AddScoped<IDialogService, DialogService>();
-        var dialogs = context.Services.GetRequiredService<IDialogStore>();
-        var errors = 0;
-        dialogs.DialogsChanged += (_, _) =>
-        {
-            if (dialogs.FirstOrDefault(d => d.Type == typeof(MessageDialog)) is { } error)
-            {
-                errors++;
-                error.Reference.Close(DialogButtons.Ok);
-            }
-        };
+        var errors = new MessageAnswers(context.Services.GetRequiredService<IDialogStore>(), DialogButtons.Ok);
         var item = context.Render<GameConfigEntry>(p => p.Add(e => e.Entry, entry));
 
         await item.Find("button[title=Update]").ClickAsync(new());
 
         item.WaitForAssertion(() => Assert.Contains("Update available", item.Markup));
-        Assert.Equal(1, errors);
+        Assert.Equal(1, errors.Count);
     }
 
     [Fact]

@@ -11,7 +11,7 @@ public interface IContextMenuService
     /// Opens a menu at the reference element; the callback runs when it closes.
     /// </summary>
     void Open(ContextActionCollection actions, ElementReference reference, MenuPosition position, Action callback,
-        bool autoHover);
+        bool useReferenceForPosition);
 
     /// <summary>
     /// Closes the open menu.

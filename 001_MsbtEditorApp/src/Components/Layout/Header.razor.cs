@@ -196,7 +196,7 @@ public class Header : ComponentBase, IDisposable
 
         _switching = false;
         _currentElement = reference;
-        ContextMenuService.Open(actions, reference, MenuPosition.Below, OnContextClosed, autoHover: true);
+        ContextMenuService.Open(actions, reference, MenuPosition.Below, OnContextClosed, useReferenceForPosition: true);
     }
 
     /// <summary>
@@ -215,7 +215,7 @@ public class Header : ComponentBase, IDisposable
 
         _switching = true;
         _currentElement = reference;
-        ContextMenuService.Open(actions, reference, MenuPosition.Below, OnContextClosed, autoHover: true);
+        ContextMenuService.Open(actions, reference, MenuPosition.Below, OnContextClosed, useReferenceForPosition: true);
     }
 
     /// <summary>

@@ -16,7 +16,7 @@ public static class FolderBuilder
         foreach (var file in files)
         {
             var dir = Path.GetDirectoryName(file.InternalFilePath)!.Replace('\\', '/');
-            var parent = (FolderFileData?)null;
+            FolderFileData? parent = null;
 
             // Starts at the end of rootDir, so rootDir itself never becomes a folder. With rootDir
             // "a" and dir "a/b/c", the keys created are "a/b", then "a/b/c".

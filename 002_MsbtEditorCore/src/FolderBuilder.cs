@@ -59,11 +59,11 @@ public static class FolderBuilder
 
         // Select all folders whose key does not contain a slash
         var roots = new List<FileData>();
-        foreach (var (kv, folder) in map)
+        foreach (var (key, folder) in map)
         {
             // A folder is a root when nothing after rootDir and its slash holds another slash. For
             // example, "a/b" is a root and "a/b/c" is not.
-            if (!kv[(rootDir.Length + 1)..].Contains('/'))
+            if (!key[(rootDir.Length + 1)..].Contains('/'))
             {
                 roots.Add(folder);
             }

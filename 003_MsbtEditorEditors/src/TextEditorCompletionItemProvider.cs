@@ -60,7 +60,7 @@ namespace MsbtEditor.Editors
             var model = await BlazorMonaco.Editor.Global.GetModel(_runtimeProvider.Runtime, modelUri);
             // Models not created through the text editor factory have no cache entry and get an
             // empty list.
-            if (!_modelCache.TryGet(model.Id, out var m, out var file)) return result;
+            if (!_modelCache.TryGet(model.Id, out _, out var file)) return result;
             var lineBefore = await model.GetValueInRange(
                 new Range(position.LineNumber, 1, position.LineNumber, position.Column),
                 EndOfLinePreference.TextDefined

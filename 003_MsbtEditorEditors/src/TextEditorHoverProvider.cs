@@ -49,7 +49,7 @@ namespace MsbtEditor.Editors
 
             var model = await BlazorMonaco.Editor.Global.GetModel(_runtimeProvider.Runtime, modelUri);
             // Models without a cache entry get an empty hover.
-            if (!_modelCache.TryGet(model.Id, out var m, out var file)) return new Hover();
+            if (!_modelCache.TryGet(model.Id, out _, out var file)) return new Hover();
             var wordInfo = await model.GetWordAtPosition(position);
 
             hoverContext = new TextEditorHoverContext(model, position, file, wordInfo?.Word ?? string.Empty);

@@ -84,11 +84,11 @@ namespace MsbtEditor.Editors
             {
                 // Dropping the last character looks one place further back; for "ab.c|" this
                 // checks "ab." and finds ".".
-                var s = lineBefore.Length > 0 ? lineBefore[..^1] : lineBefore; // Check before the invoke.
+                var textToCheck = lineBefore.Length > 0 ? lineBefore[..^1] : lineBefore; // Check before the invoke.
 
                 foreach (var chr in _provider.TriggerCharacters)
                 {
-                    if (!s.EndsWith(chr)) continue;
+                    if (!textToCheck.EndsWith(chr)) continue;
                     triggerChar = chr;
                     break;
                 }

@@ -100,10 +100,10 @@ internal sealed class TextEditorTokenMatchConverter : JsonConverter<TextEditorTo
     /// </summary>
     private static bool CheckForGroup(string match)
     {
-        var n = 0;
+        var startIndex = 0;
         while (true)
         {
-            var index = match.IndexOf('(', n);
+            var index = match.IndexOf('(', startIndex);
             if (index < 0)
             {
                 return false;
@@ -115,7 +115,7 @@ internal sealed class TextEditorTokenMatchConverter : JsonConverter<TextEditorTo
                 return true;
             }
             // Resume after this escaped parenthesis to look for the next one.
-            n = index + 1;
+            startIndex = index + 1;
         }
     }
 }

@@ -37,9 +37,9 @@ namespace MsbtEditor.Editors
             ITextEditorData textData;
             // A file already open reuses its model through a clone, so all views of one file show
             // the same text.
-            if (_editorCache.TryGetValues(file, out var output) && output.Count > 0)
+            if (_editorCache.TryGetValues(file, out var openEditors) && openEditors.Count > 0)
             {
-                textData = (ITextEditorData)output[0].Clone();
+                textData = (ITextEditorData)openEditors[0].Clone();
             }
             else
             {

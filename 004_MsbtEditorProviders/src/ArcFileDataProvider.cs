@@ -22,11 +22,11 @@ internal sealed class ArcFileDataProvider: IFileDataProvider
 		"<path d=\"M1 16l3 -8l3 8\"/>" +
 		"<path d=\"M6 14l-4 0\"/>";
 
-	private readonly IFilePathProvider _fileProvider;
+	private readonly IFilePathProvider _filePathProvider;
 
 	public ArcFileDataProvider(IFileIconProvider iconProvider, IFilePathProvider filePathProvider)
 	{
-		_fileProvider = filePathProvider;
+		_filePathProvider = filePathProvider;
 
 		// The icon is registered once, when the provider is constructed, keyed on the data type
 		// rather than on any file instance.
@@ -39,7 +39,7 @@ internal sealed class ArcFileDataProvider: IFileDataProvider
 		// file data is opened.
 		if(ArcFileReader.CanReadStatic(stream))
 		{
-			file = new ArcFileData(fileFactory, _fileProvider, provider, parent);
+			file = new ArcFileData(fileFactory, _filePathProvider, provider, parent);
 			return true;
 		}
 

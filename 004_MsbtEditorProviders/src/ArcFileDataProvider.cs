@@ -1,5 +1,3 @@
-#pragma warning disable
-
 using System.Diagnostics.CodeAnalysis;
 
 using AeonSake.NintendoTools.FileFormats.Arc;

@@ -36,8 +36,7 @@ internal sealed class AudioFileDataProvider : IFileDataProvider
             {
                 // Uncompressed files are previewed from their own path; compressed ones are first
                 // extracted to a temp copy.
-                var path = await file.GetContentPath();
-                return path;
+                return await file.GetContentPath();
             }
         });
     }

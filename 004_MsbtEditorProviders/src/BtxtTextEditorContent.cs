@@ -120,11 +120,10 @@ internal sealed partial class BtxtTextEditorContent : ITextEditorContent
         {
             // The line reader already dropped the newline written after it by Load, as for the
             // others, so "Hi" followed by a blank line is saved as "Hi\n".
-            var message = currentMessage.ToString();
             btxtFile.Entries.Add(new BtxtFileData.TextEntry
             {
                 Label = currentLabel,
-                Content = message
+                Content = currentMessage.ToString()
             });
         }
 

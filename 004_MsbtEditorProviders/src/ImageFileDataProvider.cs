@@ -39,8 +39,7 @@ internal sealed class ImageFileDataProvider : IFileDataProvider
             Type = MediaType.Image,
             Factory = async file =>
             {
-                var path = await file.GetContentPath();
-                return path;
+                return await file.GetContentPath();
             }
         });
     }

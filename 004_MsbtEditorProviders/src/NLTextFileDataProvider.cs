@@ -121,9 +121,8 @@ internal sealed partial class NLTextTextEditorContent : ITextEditorContent
 
         if (hasSeparator)
         {
-            var val = sb.ToString();
             // The line reader already dropped the newline written after the last string by Load.
-            strings.Add(val);
+            strings.Add(sb.ToString());
         }
 
         for (var i = 0; i < strings.Count; i++)

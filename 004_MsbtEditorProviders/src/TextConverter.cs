@@ -21,7 +21,6 @@ internal static class TextConverter
     /// </summary>
     public static string SerializeMsbt(MsbtFile model, MsbtConfig config)
     {
-        var inv = CultureInfo.InvariantCulture;
         var sb = new StringBuilder();
         sb.Append(HeaderDelimiter).Append('\n');
         sb.Append("Version: ").Append(model.Version).Append('\n');
@@ -44,7 +43,7 @@ internal static class TextConverter
                 sb.Append(AttributeKey).Append(":\n");
                 foreach (var (name, value) in message.AttributeData)
                 {
-                    var text = Convert.ToString(value, inv);
+                    var text = Convert.ToString(value, CultureInfo.InvariantCulture);
                     sb.Append("  ").Append(name).Append(": ").Append(strings.Contains(name) ? '"' + text + '"' : text).Append('\n');
                 }
             }

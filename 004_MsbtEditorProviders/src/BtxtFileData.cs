@@ -18,16 +18,16 @@ internal sealed class BtxtFileData(IStorageProvider storageProvider, ContainerFi
     {
         return ReadAsync(stream =>
         {
-            using var f = new BinaryReader(stream);
+            using var reader = new BinaryReader(stream);
 
-            if (f.ReadStringAt(0x00, 4) != "BTXT") throw new InvalidDataException("File is not a BTXT file.");
+            if (reader.ReadStringAt(0x00, 4) != "BTXT") throw new InvalidDataException("File is not a BTXT file.");
 
-            var file = new BtxtFile { VersionMajor = f.ReadUInt16(), VersionMinor = f.ReadUInt16() };
+            var file = new BtxtFile { VersionMajor = reader.ReadUInt16(), VersionMinor = reader.ReadUInt16() };
 
             // There is no entry count: entries follow one another up to the end of the file.
-            while (f.Position < f.Length)
+            while (reader.Position < reader.Length)
             {
-                file.Entries.Add(new TextEntry { Label = f.ReadTerminatedString(), Content = f.ReadTerminatedString(Encoding.Unicode) });
+                file.Entries.Add(new TextEntry { Label = reader.ReadTerminatedString(), Content = reader.ReadTerminatedString(Encoding.Unicode) });
             }
 
             return file;
@@ -41,16 +41,16 @@ internal sealed class BtxtFileData(IStorageProvider storageProvider, ContainerFi
     {
         return Write(stream =>
         {
-            using var f = new BinaryWriter(stream, false);
+            using var writer = new BinaryWriter(stream, false);
 
-            f.Write("BTXT", Encoding.ASCII);
-            f.Write(file.VersionMajor);
-            f.Write(file.VersionMinor);
+            writer.Write("BTXT", Encoding.ASCII);
+            writer.Write(file.VersionMajor);
+            writer.Write(file.VersionMinor);
 
             foreach (var entry in file.Entries)
             {
-                f.WriteTerminated(entry.Label, Encoding.UTF8);
-                f.WriteTerminated(entry.Content, Encoding.Unicode);
+                writer.WriteTerminated(entry.Label, Encoding.UTF8);
+                writer.WriteTerminated(entry.Content, Encoding.Unicode);
             }
         }, false);
     }

@@ -14,19 +14,19 @@ internal sealed class NLTextFileData(IStorageProvider storageProvider, Container
     {
         return ReadAsync(stream =>
         {
-            using var f = new BinaryReader(stream);
+            using var reader = new BinaryReader(stream);
 
-            if (f.ReadStringAt(0x00, 4) != "TEXT") throw new InvalidDataException("File is not a Neverland Text file.");
+            if (reader.ReadStringAt(0x00, 4) != "TEXT") throw new InvalidDataException("File is not a Neverland Text file.");
 
-            var texts = f.ReadUInt32();
-            var content = new string[texts];
+            var count = reader.ReadUInt32();
+            var content = new string[count];
 
-            for (var i = 0; i < texts; i++)
+            for (var i = 0; i < count; i++)
             {
-                f.JumpTo(0x08 + (i * 0x08));
-                var size = f.ReadInt32();
-                var address = f.ReadUInt32();
-                content[i] = f.ReadStringAt(address, size, Encoding.UTF8);
+                reader.JumpTo(0x08 + (i * 0x08));
+                var size = reader.ReadInt32();
+                var address = reader.ReadUInt32();
+                content[i] = reader.ReadStringAt(address, size, Encoding.UTF8);
             }
 
             return content;
@@ -37,10 +37,10 @@ internal sealed class NLTextFileData(IStorageProvider storageProvider, Container
     {
         return Write(stream =>
         {
-            using var f = new BinaryWriter(stream, false);
+            using var writer = new BinaryWriter(stream, false);
 
-            f.Write("TEXT", Encoding.ASCII);
-            f.Write(content.Length);
+            writer.Write("TEXT", Encoding.ASCII);
+            writer.Write(content.Length);
 
             //Write header and calculate position of content
             var offset = 0x08 + content.Length * 0x08;
@@ -52,8 +52,8 @@ internal sealed class NLTextFileData(IStorageProvider storageProvider, Container
             foreach (var text in content)
             {
                 var size = Encoding.UTF8.GetByteCount(text);
-                f.Write(size);
-                f.Write(offset);
+                writer.Write(size);
+                writer.Write(offset);
                 // A 5-byte string with one padding byte moves the next offset by 6.
                 offset += size + padding.Length;
             }
@@ -62,8 +62,8 @@ internal sealed class NLTextFileData(IStorageProvider storageProvider, Container
             foreach (var text in content)
             {
                 // Same order as the header, so each string lands at its recorded offset.
-                f.Write(text, Encoding.UTF8);
-                f.Write(padding);
+                writer.Write(text, Encoding.UTF8);
+                writer.Write(padding);
             }
         }, false);
     }

@@ -71,7 +71,7 @@ namespace MsbtEditor.Providers
                         });
                         // Same values with a leading space, used when completion fires on ":"
                         // alone so the inserted text still reads "name: value".
-                        data.AttributeValues2.Add(attr.Name, new TextEditorCompletionItem()
+                        data.SpacedAttributeValues.Add(attr.Name, new TextEditorCompletionItem()
                         {
                             Label = value,
                             Documentation = string.Empty,
@@ -220,9 +220,9 @@ namespace MsbtEditor.Providers
                     // taken as the separator between a tag name and its type.
                     if (lineAfter == string.Empty)
                     {
-                        var attr2 = AttributeValueRegex().Match(lineBefore);
-                        if (!attr2.Success) break;
-                        result = data.AttributeValues2.GetValuesOrDefault(attr2.Groups[1].Value);
+                        var attribute = AttributeValueRegex().Match(lineBefore);
+                        if (!attribute.Success) break;
+                        result = data.SpacedAttributeValues.GetValuesOrDefault(attribute.Groups[1].Value);
                     }
                     else
                     {
@@ -408,7 +408,7 @@ namespace MsbtEditor.Providers
         {
             public List<TextEditorCompletionItem> Attributes { get; } = [];
             public ListDictionary<string, TextEditorCompletionItem> AttributeValues { get; } = new(StringComparer.OrdinalIgnoreCase);
-            public ListDictionary<string, TextEditorCompletionItem> AttributeValues2 { get; } = new(StringComparer.OrdinalIgnoreCase);
+            public ListDictionary<string, TextEditorCompletionItem> SpacedAttributeValues { get; } = new(StringComparer.OrdinalIgnoreCase);
             
             public List<TextEditorCompletionItem> Tags { get; } = [];
             public List<TextEditorCompletionItem> ClosingTags { get; } = [];

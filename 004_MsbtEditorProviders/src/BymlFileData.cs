@@ -1,13 +1,4 @@
 using AeonSake.NintendoTools.FileFormats.Byml;
-using AeonSake.NintendoTools.Utils;
-using BymlArray = AeonSake.NintendoTools.FileFormats.Byml.BymlArray;
-using BymlDictionary = AeonSake.NintendoTools.FileFormats.Byml.BymlDictionary;
-using BymlFile = AeonSake.NintendoTools.FileFormats.Byml.BymlFile;
-using BymlHashMap32 = AeonSake.NintendoTools.FileFormats.Byml.BymlHashMap32;
-using BymlHashMap64 = AeonSake.NintendoTools.FileFormats.Byml.BymlHashMap64;
-using BymlRemappedDictionary = AeonSake.NintendoTools.FileFormats.Byml.BymlRemappedDictionary;
-using BymlRemappedHashMap32 = AeonSake.NintendoTools.FileFormats.Byml.BymlRemappedHashMap32;
-using BymlRemappedHashMap64 = AeonSake.NintendoTools.FileFormats.Byml.BymlRemappedHashMap64;
 using MsbtEditor.Core;
 
 namespace MsbtEditor.Providers;

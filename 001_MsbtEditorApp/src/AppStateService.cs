@@ -726,12 +726,12 @@ internal sealed class AppStateService : IAppStateService, IDisposable
                 if (fileToSelect != null)
                 {
                     // The selection is matched again by file path, because after the reload the
-                    // selected object may no longer belong to the container. file2 is null when no
+                    // selected object may no longer belong to the container. reloadedFile is null when no
                     // entry has the old path, and that null is passed on to Select.
                     string oldFilePath = fileToSelect.GetFilePath();
-                    FileData? file2 = containerFile.Find(f => f.GetFilePath().Equals(oldFilePath));
+                    FileData? reloadedFile = containerFile.Find(f => f.GetFilePath().Equals(oldFilePath));
 
-                    _fileListService.Select(file2);
+                    _fileListService.Select(reloadedFile);
                 }
             }
         }
@@ -1830,9 +1830,9 @@ internal sealed class AppStateService : IAppStateService, IDisposable
         // only child. The grandparent is read before Unload so the walk can continue.
         while (parent != null && parent.Children.Count == 0)
         {
-            ContainerFileData? parentParent = parent.Parent;
+            ContainerFileData? grandparent = parent.Parent;
             parent.Unload();
-            parent = parentParent;
+            parent = grandparent;
         }
 
         // Remove from list
@@ -2335,7 +2335,7 @@ internal sealed class AppStateService : IAppStateService, IDisposable
             actions.Add(exportGroup);
         }
 
-        if (file is ContainerFileData containerFile1)
+        if (file is ContainerFileData exportContainer)
         {
             // Order 21 places this group right after the file export group at 20. All three
             // actions pass containerAsFolder as true.
@@ -2350,17 +2350,17 @@ internal sealed class AppStateService : IAppStateService, IDisposable
                         {
                             Label = "Export Content",
                             Icon = LucideIconBuilder.Create<AeonSake.Blazor.Icons.Lucide.FolderOutput>(),
-                            OnClick = () => this.ExportRawFolder(containerFile1, true)
+                            OnClick = () => this.ExportRawFolder(exportContainer, true)
                         },
                         new()
                         {
                             Label = "Export Content (Decompressed)",
-                            OnClick = () => this.ExportFolder(containerFile1, true)
+                            OnClick = () => this.ExportFolder(exportContainer, true)
                         },
                         new()
                         {
                             Label = "Export Content (Text)",
-                            OnClick = () => this.ExportTextFolder(containerFile1, true)
+                            OnClick = () => this.ExportTextFolder(exportContainer, true)
                         }
                     ]
                 });
@@ -2409,7 +2409,7 @@ internal sealed class AppStateService : IAppStateService, IDisposable
                 actions.Add(importGroup);
             }
 
-            if (file is ContainerFileData containerFile1b)
+            if (file is ContainerFileData importContainer)
             {
                 // Order 31 places this group right after the file import group at 30.
                 actions.Add(
@@ -2423,17 +2423,17 @@ internal sealed class AppStateService : IAppStateService, IDisposable
                             {
                                 Label = "Import Content",
                                 Icon = LucideIconBuilder.Create<AeonSake.Blazor.Icons.Lucide.FolderInput>(),
-                                OnClick = () => this.ImportRawFolder(containerFile1b, true)
+                                OnClick = () => this.ImportRawFolder(importContainer, true)
                             },
                             new()
                             {
                                 Label = "Import Content (Decompressed)",
-                                OnClick = () => this.ImportFolder(containerFile1b, true)
+                                OnClick = () => this.ImportFolder(importContainer, true)
                             },
                             new()
                             {
                                 Label = "Import Content (Text)",
-                                OnClick = () => this.ImportTextFolder(containerFile1b, true)
+                                OnClick = () => this.ImportTextFolder(importContainer, true)
                             }
                         ]
                     });

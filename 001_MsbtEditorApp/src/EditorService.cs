@@ -739,12 +739,12 @@ internal sealed class EditorService : IEditorService, IDisposable
             return; // No changes have been made, no further logic is needed
         }
 
-        foreach (var tabGroup in _tabGroups.Values)
+        foreach (var leaf in _tabGroups.Values)
         {
             // From each node at the bottom, go up the tree, until we encounter multiple child nodes.
             // What we essentially do here is remove the single child nodes and replace its tab group
             // with that of the last one encountered. The "last one encountered" is the bottom-most node.
-            var lastChild = tabGroup;
+            var lastChild = leaf;
             // Collapses chains of single-child inner nodes. Example: root → A → leaf L, where A
             // holds only L: at A the walk puts L into A's slot under root and sets L.Parent to
             // root, dropping A. The root itself is never replaced, so it stays an inner node and

@@ -754,8 +754,8 @@ internal sealed class EditorService : IEditorService, IDisposable
                 var parent = child.Parent;
                 if (lastChild != child)
                 {
-                    var childIndex = parent.Children.IndexOf((EditorTreeNode)child);
-                    parent.Children[childIndex] = (EditorTreeNode)lastChild;
+                    var childIndex = parent.Children.IndexOf(child);
+                    parent.Children[childIndex] = lastChild;
                     lastChild.Parent = parent;
                 }
                 if (parent.Children.Count > 1)

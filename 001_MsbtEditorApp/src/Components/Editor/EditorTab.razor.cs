@@ -84,7 +84,7 @@ public partial class EditorTab : ComponentBase, IAsyncDisposable
             new()
             {
                 Label = "Close",
-                Icon = (LucideIconBuilder)LucideIconBuilder.Create<X>(),
+                Icon = LucideIconBuilder.Create<X>(),
                 OnClick = () => AppStateService.CloseTab(Data, TabGroup)
             }
         ];

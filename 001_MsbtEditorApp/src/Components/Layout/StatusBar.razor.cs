@@ -232,7 +232,7 @@ public partial class StatusBar : ComponentBase, IDisposable
             new()
             {
                 Label = "Edit Config",
-                Icon = (LucideIconBuilder)LucideIconBuilder.Create<SquarePen>(),
+                Icon = LucideIconBuilder.Create<SquarePen>(),
                 OnClick = () => AppStateService.LoadEditorData(GameConfigService.CurrentEntry)
             }
         };

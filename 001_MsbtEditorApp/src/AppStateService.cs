@@ -363,8 +363,7 @@ internal sealed class AppStateService : IAppStateService, IDisposable
                 try
                 {
                     FileStorageProvider provider = new(path);
-                    FileData file = _fileDataFactory.Create(provider);
-                    files.Add(file);
+                    files.Add(_fileDataFactory.Create(provider));
                 }
                 catch (Exception ex)
                 {
@@ -376,8 +375,7 @@ internal sealed class AppStateService : IAppStateService, IDisposable
             {
                 try
                 {
-                    FolderFileData folder = new(_fileDataFactory, _filePathProvider, path);
-                    folders.Add(folder);
+                    folders.Add(new(_fileDataFactory, _filePathProvider, path));
                 }
                 catch (Exception ex)
                 {

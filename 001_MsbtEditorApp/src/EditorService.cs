@@ -781,8 +781,7 @@ internal sealed class EditorService : IEditorService, IDisposable
         {
             // The active group was removed; fall back to whichever group the dictionary yields
             // first.
-            var input = _tabGroups.First();
-            ActiveTabGroup = input.Key;
+            ActiveTabGroup = _tabGroups.First().Key;
         }
         node.NotifyChanges();
     }

@@ -139,7 +139,7 @@ public partial class EditorTab : ComponentBase, IAsyncDisposable
     private void OnTabContext()
     {
         var options = EditorTabContextActionProvider.GetActions(Data, TabGroup);
-        ContextMenuService.Open(options, _element, default(MenuPosition), false);
+        ContextMenuService.Open(options, _element, MenuPosition.Below, false);
     }
     
     /// <summary>

@@ -28,14 +28,14 @@ internal sealed class WindowManager : IWindowManager
 
     public async Task Create(params IEnumerable<string> paths)
     {
-        var wPaths = new List<string>();
-        foreach (var p in paths)
+        var fullPaths = new List<string>();
+        foreach (var path in paths)
         {
             try
             {
                 // Paths that can't be made absolute are dropped silently rather than failing the
                 // whole window.
-                wPaths.Add(Path.GetFullPath(p));
+                fullPaths.Add(Path.GetFullPath(path));
             }
             catch { }
         }
@@ -43,7 +43,7 @@ internal sealed class WindowManager : IWindowManager
         // window starts.
         _initializationDataProvider.Add(new InitializationData
         {
-            Paths = [..wPaths]
+            Paths = [..fullPaths]
         });
 
         // The window starts hidden and is revealed in OnReadyToShow, which avoids an empty frame.

@@ -30,7 +30,7 @@ public class EditorTabList : ComponentBase, IAsyncDisposable
 
 
     private IJSObjectReference _jsModule;
-    private bool _rendered;
+    private bool _isSetUp;
 
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -125,14 +125,14 @@ public class EditorTabList : ComponentBase, IAsyncDisposable
         if (_jsModule == null || !_tabList.IsInitialized())
             return;
 
-        // This parses as `_rendered == (Count > 0)`. It skips when setup already ran and tabs
+        // This parses as `_isSetUp == (Count > 0)`. It skips when setup already ran and tabs
         // exist, or when there are no tabs and setup was reset. Setup runs when tabs exist but
         // setup has not run.
-        if (_rendered == TabGroup.Tabs.Count > 0)
+        if (_isSetUp == TabGroup.Tabs.Count > 0)
             return;
 
         await _jsModule.InvokeVoidAsync("setup", _tabList);
-        _rendered = true;
+        _isSetUp = true;
     }
 
     protected override async Task OnAfterRenderAsync(bool firstRender)
@@ -145,7 +145,7 @@ public class EditorTabList : ComponentBase, IAsyncDisposable
         if (_tabList.IsInitialized())
         {
             await _jsModule.InvokeVoidAsync("setup", _tabList);
-            _rendered = true;
+            _isSetUp = true;
         }
     }
 
@@ -159,7 +159,7 @@ public class EditorTabList : ComponentBase, IAsyncDisposable
     {
         // An empty group resets the flag so that setup runs again once tabs return.
         if (TabGroup.Tabs.Count == 0)
-            _rendered = false;
+            _isSetUp = false;
 
         InvokeAsync(StateHasChanged);
     }

@@ -17,117 +17,117 @@ namespace MsbtEditor.App.Components.Layout;
 /// </summary>
 public class Header : ComponentBase, IDisposable
 {
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "div");
-        __builder.AddAttribute(1, "class", "header");
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", "header");
         // Passes the current zoom to the stylesheet as --zoom-factor. ZoomChanged triggers a
         // re-render so the value stays current.
-        __builder.AddAttribute(2, "style", "--zoom-factor:" + BrowserContextService.CurrentZoom);
-        __builder.AddAttribute(3, "b-lr027biutd");
+        builder.AddAttribute(2, "style", "--zoom-factor:" + BrowserContextService.CurrentZoom);
+        builder.AddAttribute(3, "b-lr027biutd");
         // macOS gets a spacer in place of the app icon. Windows and Linux get their own spacers at
         // the end of the bar.
         if (OperatingSystem.IsMacOS())
         {
-            __builder.AddMarkupContent(4, "<div class=\"macos-spacer\" b-lr027biutd></div>");
+            builder.AddMarkupContent(4, "<div class=\"macos-spacer\" b-lr027biutd></div>");
         }
         else
         {
-            __builder.OpenElement(5, "div");
-            __builder.AddAttribute(6, "class", "icon");
-            __builder.AddAttribute(7, "b-lr027biutd");
-            __builder.OpenComponent<AppIcon>(8);
-            __builder.CloseComponent();
-            __builder.CloseElement();
+            builder.OpenElement(5, "div");
+            builder.AddAttribute(6, "class", "icon");
+            builder.AddAttribute(7, "b-lr027biutd");
+            builder.OpenComponent<AppIcon>(8);
+            builder.CloseComponent();
+            builder.CloseElement();
         }
-        __builder.OpenElement(9, "div");
-        __builder.AddAttribute(10, "class", "control-container");
-        __builder.AddAttribute(11, "b-lr027biutd");
-        __builder.OpenElement(12, "button");
-        __builder.AddAttribute(13, "class", "item");
-        __builder.AddAttribute<MouseEventArgs>(14, "onmousedown", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
+        builder.OpenElement(9, "div");
+        builder.AddAttribute(10, "class", "control-container");
+        builder.AddAttribute(11, "b-lr027biutd");
+        builder.OpenElement(12, "button");
+        builder.AddAttribute(13, "class", "item");
+        builder.AddAttribute<MouseEventArgs>(14, "onmousedown", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
         {
             OnItemClicked(_fileButton);
         }));
-        __builder.AddAttribute<MouseEventArgs>(15, "onmouseenter", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
+        builder.AddAttribute<MouseEventArgs>(15, "onmouseenter", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
         {
             OnItemHovered(_fileButton);
         }));
-        __builder.AddAttribute(16, "b-lr027biutd");
-        __builder.AddElementReferenceCapture(17, delegate(ElementReference __value)
+        builder.AddAttribute(16, "b-lr027biutd");
+        builder.AddElementReferenceCapture(17, delegate(ElementReference value)
         {
-            _fileButton = __value;
+            _fileButton = value;
         });
-        __builder.AddContent(18, "File");
-        __builder.CloseElement();
-        __builder.AddMarkupContent(19, "\n        ");
-        __builder.OpenElement(20, "button");
-        __builder.AddAttribute(21, "class", "item");
-        __builder.AddAttribute<MouseEventArgs>(22, "onmousedown", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
+        builder.AddContent(18, "File");
+        builder.CloseElement();
+        builder.AddMarkupContent(19, "\n        ");
+        builder.OpenElement(20, "button");
+        builder.AddAttribute(21, "class", "item");
+        builder.AddAttribute<MouseEventArgs>(22, "onmousedown", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
         {
             OnItemClicked(_dataButton);
         }));
-        __builder.AddAttribute<MouseEventArgs>(23, "onmouseenter", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
+        builder.AddAttribute<MouseEventArgs>(23, "onmouseenter", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
         {
             OnItemHovered(_dataButton);
         }));
-        __builder.AddAttribute(24, "b-lr027biutd");
-        __builder.AddElementReferenceCapture(25, delegate(ElementReference __value)
+        builder.AddAttribute(24, "b-lr027biutd");
+        builder.AddElementReferenceCapture(25, delegate(ElementReference value)
         {
-            _dataButton = __value;
+            _dataButton = value;
         });
-        __builder.AddContent(26, "Data");
-        __builder.CloseElement();
-        __builder.AddMarkupContent(27, "\n        ");
-        __builder.OpenElement(28, "button");
-        __builder.AddAttribute(29, "class", "item");
-        __builder.AddAttribute<MouseEventArgs>(30, "onmousedown", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
+        builder.AddContent(26, "Data");
+        builder.CloseElement();
+        builder.AddMarkupContent(27, "\n        ");
+        builder.OpenElement(28, "button");
+        builder.AddAttribute(29, "class", "item");
+        builder.AddAttribute<MouseEventArgs>(30, "onmousedown", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
         {
             OnItemClicked(_viewButton);
         }));
-        __builder.AddAttribute<MouseEventArgs>(31, "onmouseenter", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
+        builder.AddAttribute<MouseEventArgs>(31, "onmouseenter", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
         {
             OnItemHovered(_viewButton);
         }));
-        __builder.AddAttribute(32, "b-lr027biutd");
-        __builder.AddElementReferenceCapture(33, delegate(ElementReference __value)
+        builder.AddAttribute(32, "b-lr027biutd");
+        builder.AddElementReferenceCapture(33, delegate(ElementReference value)
         {
-            _viewButton = __value;
+            _viewButton = value;
         });
-        __builder.AddContent(34, "View");
-        __builder.CloseElement();
+        builder.AddContent(34, "View");
+        builder.CloseElement();
         // The Editor item is rendered only while the cached count is above zero, so tabs without
         // editor actions show no empty menu.
         if (_editorActionsCount > 0)
         {
-            __builder.OpenElement(35, "button");
-            __builder.AddAttribute(36, "class", "item");
-            __builder.AddAttribute<MouseEventArgs>(37, "onmousedown", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
+            builder.OpenElement(35, "button");
+            builder.AddAttribute(36, "class", "item");
+            builder.AddAttribute<MouseEventArgs>(37, "onmousedown", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
             {
                 OnItemClicked(_editorButton);
             }));
-            __builder.AddAttribute<MouseEventArgs>(38, "onmouseenter", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
+            builder.AddAttribute<MouseEventArgs>(38, "onmouseenter", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
             {
                 OnItemHovered(_editorButton);
             }));
-            __builder.AddAttribute(39, "b-lr027biutd");
-            __builder.AddElementReferenceCapture(40, delegate(ElementReference __value)
+            builder.AddAttribute(39, "b-lr027biutd");
+            builder.AddElementReferenceCapture(40, delegate(ElementReference value)
             {
-                _editorButton = __value;
+                _editorButton = value;
             });
-            __builder.AddContent(41, "Editor");
-            __builder.CloseElement();
+            builder.AddContent(41, "Editor");
+            builder.CloseElement();
         }
-        __builder.CloseElement();
+        builder.CloseElement();
         if (OperatingSystem.IsWindows())
         {
-            __builder.AddMarkupContent(42, "<div class=\"windows-spacer\" b-lr027biutd></div>");
+            builder.AddMarkupContent(42, "<div class=\"windows-spacer\" b-lr027biutd></div>");
         }
         else if (OperatingSystem.IsLinux())
         {
-            __builder.AddMarkupContent(43, "<div class=\"linux-spacer\" b-lr027biutd></div>");
+            builder.AddMarkupContent(43, "<div class=\"linux-spacer\" b-lr027biutd></div>");
         }
-        __builder.CloseElement();
+        builder.CloseElement();
     }
 
     protected override void OnInitialized()

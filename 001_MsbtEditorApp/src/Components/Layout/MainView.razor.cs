@@ -18,75 +18,75 @@ namespace MsbtEditor.App.Components.Layout;
 [Route("/")]
 public class MainView : ComponentBase, IDisposable
 {
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "main");
-        __builder.AddAttribute(1, "b-e0h6h76qli");
-        __builder.OpenComponent<Header>(2);
-        __builder.CloseComponent();
-        __builder.AddMarkupContent(3, "\n    ");
-        __builder.OpenElement(4, "div");
-        __builder.AddAttribute(5, "class", "container");
-        __builder.AddAttribute(6, "b-e0h6h76qli");
-        __builder.OpenComponent<SplitContainer>(7);
+        builder.OpenElement(0, "main");
+        builder.AddAttribute(1, "b-e0h6h76qli");
+        builder.OpenComponent<Header>(2);
+        builder.CloseComponent();
+        builder.AddMarkupContent(3, "\n    ");
+        builder.OpenElement(4, "div");
+        builder.AddAttribute(5, "class", "container");
+        builder.AddAttribute(6, "b-e0h6h76qli");
+        builder.OpenComponent<SplitContainer>(7);
         // SnapOffset is set to 0 for the split.
-        __builder.AddComponentParameter(8, "SnapOffset", 0);
-        __builder.AddAttribute(9, "ChildContent", (RenderFragment)delegate (RenderTreeBuilder __builder2)
+        builder.AddComponentParameter(8, "SnapOffset", 0);
+        builder.AddAttribute(9, "ChildContent", (RenderFragment)delegate (RenderTreeBuilder panels)
         {
-            __builder2.OpenComponent<SplitPanel>(10);
+            panels.OpenComponent<SplitPanel>(10);
             // The three Size values total 100 (20 + 60 + 20).
-            __builder2.AddComponentParameter(11, "Size", 20);
-            __builder2.AddComponentParameter(12, "MinSize", 150);
-            __builder2.AddComponentParameter(13, "Order", 0);
-            __builder2.AddAttribute(14, "ChildContent", (RenderFragment)delegate (RenderTreeBuilder __builder3)
+            panels.AddComponentParameter(11, "Size", 20);
+            panels.AddComponentParameter(12, "MinSize", 150);
+            panels.AddComponentParameter(13, "Order", 0);
+            panels.AddAttribute(14, "ChildContent", (RenderFragment)delegate (RenderTreeBuilder content)
             {
-                __builder3.OpenComponent<FileBrowserPanel>(15);
-                __builder3.CloseComponent();
+                content.OpenComponent<FileBrowserPanel>(15);
+                content.CloseComponent();
             });
-            __builder2.CloseComponent();
-            __builder2.AddMarkupContent(16, "\n            ");
-            __builder2.OpenComponent<SplitPanel>(17);
-            __builder2.AddComponentParameter(18, "Size", 60);
-            __builder2.AddComponentParameter(19, "MinSize", 200);
-            __builder2.AddComponentParameter(20, "Order", 1);
-            __builder2.AddAttribute(21, "ChildContent", (RenderFragment)delegate (RenderTreeBuilder __builder3)
+            panels.CloseComponent();
+            panels.AddMarkupContent(16, "\n            ");
+            panels.OpenComponent<SplitPanel>(17);
+            panels.AddComponentParameter(18, "Size", 60);
+            panels.AddComponentParameter(19, "MinSize", 200);
+            panels.AddComponentParameter(20, "Order", 1);
+            panels.AddAttribute(21, "ChildContent", (RenderFragment)delegate (RenderTreeBuilder content)
             {
-                __builder3.OpenComponent<EditorGrid>(22);
-                __builder3.AddComponentParameter(23, "Node", EditorService.RootNode);
-                __builder3.CloseComponent();
+                content.OpenComponent<EditorGrid>(22);
+                content.AddComponentParameter(23, "Node", EditorService.RootNode);
+                content.CloseComponent();
             });
-            __builder2.CloseComponent();
-            __builder2.AddMarkupContent(24, "\n            ");
-            __builder2.OpenComponent<SplitPanel>(25);
-            __builder2.AddComponentParameter(26, "Size", 20);
+            panels.CloseComponent();
+            panels.AddMarkupContent(24, "\n            ");
+            panels.OpenComponent<SplitPanel>(25);
+            panels.AddComponentParameter(26, "Size", 20);
             // The glossary panel starts disabled, which matches _rightPanelVisible starting false.
             // OnLayoutChanged toggles it later.
-            __builder2.AddComponentParameter(27, "Disabled", true);
-            __builder2.AddComponentParameter(28, "Order", 2);
-            __builder2.AddAttribute(29, "ChildContent", (RenderFragment)delegate (RenderTreeBuilder __builder3)
+            panels.AddComponentParameter(27, "Disabled", true);
+            panels.AddComponentParameter(28, "Order", 2);
+            panels.AddAttribute(29, "ChildContent", (RenderFragment)delegate (RenderTreeBuilder content)
             {
-                __builder3.OpenComponent<TagGlossaryPanel>(30);
-                __builder3.CloseComponent();
+                content.OpenComponent<TagGlossaryPanel>(30);
+                content.CloseComponent();
             });
             // The reference is kept so OnLayoutChanged can call Enable and Disable on this panel.
-            __builder2.AddComponentReferenceCapture(31, delegate (object __value)
+            panels.AddComponentReferenceCapture(31, delegate (object value)
             {
-                _glossaryPanel = (SplitPanel)__value;
+                _glossaryPanel = (SplitPanel)value;
             });
-            __builder2.CloseComponent();
+            panels.CloseComponent();
         });
-        __builder.CloseComponent();
-        __builder.CloseElement();
-        __builder.AddMarkupContent(32, "\n    ");
-        __builder.OpenComponent<StatusBar>(33);
-        __builder.CloseComponent();
-        __builder.AddMarkupContent(34, "\n    ");
-        __builder.OpenComponent<DialogProvider>(35);
-        __builder.CloseComponent();
-        __builder.AddMarkupContent(36, "\n    ");
-        __builder.OpenComponent<ContextMenuProvider>(37);
-        __builder.CloseComponent();
-        __builder.CloseElement();
+        builder.CloseComponent();
+        builder.CloseElement();
+        builder.AddMarkupContent(32, "\n    ");
+        builder.OpenComponent<StatusBar>(33);
+        builder.CloseComponent();
+        builder.AddMarkupContent(34, "\n    ");
+        builder.OpenComponent<DialogProvider>(35);
+        builder.CloseComponent();
+        builder.AddMarkupContent(36, "\n    ");
+        builder.OpenComponent<ContextMenuProvider>(37);
+        builder.CloseComponent();
+        builder.CloseElement();
     }
 
     protected override void OnInitialized()

@@ -16,43 +16,43 @@ namespace MsbtEditor.App.Components.Layout;
 /// </summary>
 public class SplashScreen : ComponentBase, IDisposable
 {
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         if (_visible)
         {
-            __builder.OpenElement(0, "div");
+            builder.OpenElement(0, "div");
             // Adds "ready" only once both flags are set. This is the render requested first in
             // TryFadeOut.
-            __builder.AddAttribute(1, "class", "container" + ((_initialized && _timerElapsed) ? " ready" : ""));
-            __builder.AddAttribute(2, "b-1gktnjhf7a");
+            builder.AddAttribute(1, "class", "container" + ((_initialized && _timerElapsed) ? " ready" : ""));
+            builder.AddAttribute(2, "b-1gktnjhf7a");
             // The icon, title and loading bar render only from the second render on. The first
             // render produces just the empty container.
             if (_preRenderDone)
             {
-                __builder.OpenComponent<AppIcon>(3);
-                __builder.AddComponentParameter(4, "Class", "icon");
-                __builder.AddComponentParameter(5, "Shadow", true);
-                __builder.CloseComponent();
-                __builder.AddMarkupContent(6, "\n            ");
-                __builder.OpenElement(7, "h1");
-                __builder.AddAttribute(8, "class", "title");
-                __builder.AddAttribute(9, "b-1gktnjhf7a");
-                __builder.AddContent(10, AppInfo.Title);
-                __builder.AddMarkupContent(11, "\n                ");
-                __builder.OpenElement(12, "span");
-                __builder.AddAttribute(13, "class", "sub-title");
-                __builder.AddAttribute(14, "b-1gktnjhf7a");
-                __builder.AddContent(15, "Version ");
-                __builder.AddContent(16, AppInfo.Version);
-                __builder.CloseElement();
-                __builder.CloseElement();
-                __builder.AddMarkupContent(17, "\n            ");
-                __builder.OpenComponent<LoadingBar>(18);
-                __builder.AddComponentParameter(19, "Class", "loading");
-                __builder.AddComponentParameter(20, "Value", -1);
-                __builder.CloseComponent();
+                builder.OpenComponent<AppIcon>(3);
+                builder.AddComponentParameter(4, "Class", "icon");
+                builder.AddComponentParameter(5, "Shadow", true);
+                builder.CloseComponent();
+                builder.AddMarkupContent(6, "\n            ");
+                builder.OpenElement(7, "h1");
+                builder.AddAttribute(8, "class", "title");
+                builder.AddAttribute(9, "b-1gktnjhf7a");
+                builder.AddContent(10, AppInfo.Title);
+                builder.AddMarkupContent(11, "\n                ");
+                builder.OpenElement(12, "span");
+                builder.AddAttribute(13, "class", "sub-title");
+                builder.AddAttribute(14, "b-1gktnjhf7a");
+                builder.AddContent(15, "Version ");
+                builder.AddContent(16, AppInfo.Version);
+                builder.CloseElement();
+                builder.CloseElement();
+                builder.AddMarkupContent(17, "\n            ");
+                builder.OpenComponent<LoadingBar>(18);
+                builder.AddComponentParameter(19, "Class", "loading");
+                builder.AddComponentParameter(20, "Value", -1);
+                builder.CloseComponent();
             }
-            __builder.CloseElement();
+            builder.CloseElement();
         }
     }
 

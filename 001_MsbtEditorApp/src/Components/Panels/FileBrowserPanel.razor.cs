@@ -17,15 +17,15 @@ namespace MsbtEditor.App.Components.Panels;
 /// </summary>
 public class FileBrowserPanel : ComponentBase, IDisposable
 {
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         if (FileListService.Count == 0)
         {
-            BuildEmptyContent(__builder);
+            BuildEmptyContent(builder);
         }
         else
         {
-            BuildFileListContent(__builder);
+            BuildFileListContent(builder);
         }
     }
 
@@ -89,52 +89,52 @@ public class FileBrowserPanel : ComponentBase, IDisposable
     [Inject]
     private IFileListService FileListService { get; set; }
 
-    private void BuildEmptyContent(RenderTreeBuilder __builder)
+    private void BuildEmptyContent(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "div");
-        __builder.AddAttribute(1, "class", "no-files");
-        __builder.AddAttribute(2, "b-ozwmogf8mq");
-        __builder.AddMarkupContent(3, "<p b-ozwmogf8mq>Open a MSBT file to start editing</p>\n        ");
-        __builder.OpenComponent<Button>(4);
-        __builder.AddComponentParameter(5, "OnClick", RuntimeHelpers.TypeCheck(EventCallback.Factory.Create(this, () =>
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", "no-files");
+        builder.AddAttribute(2, "b-ozwmogf8mq");
+        builder.AddMarkupContent(3, "<p b-ozwmogf8mq>Open a MSBT file to start editing</p>\n        ");
+        builder.OpenComponent<Button>(4);
+        builder.AddComponentParameter(5, "OnClick", RuntimeHelpers.TypeCheck(EventCallback.Factory.Create(this, () =>
         {
             return AppStateService.LoadFiles();
         })));
-        __builder.AddAttribute(6, "ChildContent", (RenderFragment)delegate (RenderTreeBuilder __builder2)
+        builder.AddAttribute(6, "ChildContent", (RenderFragment)delegate (RenderTreeBuilder label)
         {
-            __builder2.AddContent(7, "Open Files");
+            label.AddContent(7, "Open Files");
         });
-        __builder.CloseComponent();
-        __builder.AddMarkupContent(8, "\n        ");
-        __builder.OpenComponent<Button>(9);
-        __builder.AddComponentParameter(10, "OnClick", RuntimeHelpers.TypeCheck(EventCallback.Factory.Create(this, () =>
+        builder.CloseComponent();
+        builder.AddMarkupContent(8, "\n        ");
+        builder.OpenComponent<Button>(9);
+        builder.AddComponentParameter(10, "OnClick", RuntimeHelpers.TypeCheck(EventCallback.Factory.Create(this, () =>
         {
             return AppStateService.LoadFolder();
         })));
-        __builder.AddAttribute(11, "ChildContent", (RenderFragment)delegate (RenderTreeBuilder __builder2)
+        builder.AddAttribute(11, "ChildContent", (RenderFragment)delegate (RenderTreeBuilder label)
         {
-            __builder2.AddContent(12, "Open Folder");
+            label.AddContent(12, "Open Folder");
         });
-        __builder.CloseComponent();
-        __builder.CloseElement();
+        builder.CloseComponent();
+        builder.CloseElement();
     }
 
-    private void BuildFileListContent(RenderTreeBuilder __builder)
+    private void BuildFileListContent(RenderTreeBuilder builder)
     {
-        __builder.OpenComponent<ScrollContainer>(13);
-        __builder.AddComponentParameter(14, "Header", "Loaded Files");
-        __builder.AddAttribute(15, "ChildContent", (RenderFragment)delegate (RenderTreeBuilder __builder2)
+        builder.OpenComponent<ScrollContainer>(13);
+        builder.AddComponentParameter(14, "Header", "Loaded Files");
+        builder.AddAttribute(15, "ChildContent", (RenderFragment)delegate (RenderTreeBuilder content)
         {
-            __builder2.OpenComponent<FileList.FileList>(16);
-            __builder2.AddComponentParameter(17, "List", RuntimeHelpers.TypeCheck(FileListService));
+            content.OpenComponent<FileList.FileList>(16);
+            content.AddComponentParameter(17, "List", RuntimeHelpers.TypeCheck(FileListService));
             // The list gets two providers: per-file actions built here, and a context action
             // collection from the injected provider.
-            __builder2.AddComponentParameter(18, "FileActionProvider", (Func<FileData, IEnumerable<ContextAction>>)GetFileContextActions);
-            __builder2.AddComponentParameter(19, "FileContextActionProvider", (Func<FileData, ContextActionCollection>)FileBrowserContextActionProvider.GetActions);
+            content.AddComponentParameter(18, "FileActionProvider", (Func<FileData, IEnumerable<ContextAction>>)GetFileContextActions);
+            content.AddComponentParameter(19, "FileContextActionProvider", (Func<FileData, ContextActionCollection>)FileBrowserContextActionProvider.GetActions);
             // Lets items in the file list be dragged.
-            __builder2.AddComponentParameter(20, "CanDrag", RuntimeHelpers.TypeCheck(true));
-            __builder2.CloseComponent();
+            content.AddComponentParameter(20, "CanDrag", RuntimeHelpers.TypeCheck(true));
+            content.CloseComponent();
         });
-        __builder.CloseComponent();
+        builder.CloseComponent();
     }
 }

@@ -1,6 +1,5 @@
 using AeonSake.Blazor.Icons.Lucide;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.CompilerServices;
 using Microsoft.AspNetCore.Components.Rendering;
 using MsbtEditor.App.Components.FileList;
 using MsbtEditor.Core;
@@ -96,10 +95,10 @@ public class FileBrowserPanel : ComponentBase, IDisposable
         builder.AddAttribute(2, "b-ozwmogf8mq");
         builder.AddMarkupContent(3, "<p b-ozwmogf8mq>Open a MSBT file to start editing</p>\n        ");
         builder.OpenComponent<Button>(4);
-        builder.AddComponentParameter(5, "OnClick", RuntimeHelpers.TypeCheck(EventCallback.Factory.Create(this, () =>
+        builder.AddComponentParameter(5, "OnClick", EventCallback.Factory.Create(this, () =>
         {
             return AppStateService.LoadFiles();
-        })));
+        }));
         builder.AddAttribute(6, "ChildContent", (RenderFragment)delegate (RenderTreeBuilder label)
         {
             label.AddContent(7, "Open Files");
@@ -107,10 +106,10 @@ public class FileBrowserPanel : ComponentBase, IDisposable
         builder.CloseComponent();
         builder.AddMarkupContent(8, "\n        ");
         builder.OpenComponent<Button>(9);
-        builder.AddComponentParameter(10, "OnClick", RuntimeHelpers.TypeCheck(EventCallback.Factory.Create(this, () =>
+        builder.AddComponentParameter(10, "OnClick", EventCallback.Factory.Create(this, () =>
         {
             return AppStateService.LoadFolder();
-        })));
+        }));
         builder.AddAttribute(11, "ChildContent", (RenderFragment)delegate (RenderTreeBuilder label)
         {
             label.AddContent(12, "Open Folder");
@@ -126,13 +125,13 @@ public class FileBrowserPanel : ComponentBase, IDisposable
         builder.AddAttribute(15, "ChildContent", (RenderFragment)delegate (RenderTreeBuilder content)
         {
             content.OpenComponent<FileList.FileList>(16);
-            content.AddComponentParameter(17, "List", RuntimeHelpers.TypeCheck(FileListService));
+            content.AddComponentParameter(17, "List", FileListService);
             // The list gets two providers: per-file actions built here, and a context action
             // collection from the injected provider.
             content.AddComponentParameter(18, "FileActionProvider", (Func<FileData, IEnumerable<ContextAction>>)GetFileContextActions);
             content.AddComponentParameter(19, "FileContextActionProvider", (Func<FileData, ContextActionCollection>)FileBrowserContextActionProvider.GetActions);
             // Lets items in the file list be dragged.
-            content.AddComponentParameter(20, "CanDrag", RuntimeHelpers.TypeCheck(true));
+            content.AddComponentParameter(20, "CanDrag", true);
             content.CloseComponent();
         });
         builder.CloseComponent();

@@ -1288,7 +1288,7 @@ internal sealed class AppStateService : IAppStateService, IDisposable
                 containerFile,
                 directory,
                 files,
-                (file, filePath) => file.Name.Equals(filePath), containerAsFolder);
+                (file, fileName) => file.Name.Equals(fileName), containerAsFolder);
 
             foreach ((string filePath, FileData file) in map)
             {
@@ -1399,7 +1399,7 @@ internal sealed class AppStateService : IAppStateService, IDisposable
                 containerFile,
                 directory,
                 files,
-                (file, filePath) => (file.Name + ".txt").Equals(filePath),
+                (file, fileName) => (file.Name + ".txt").Equals(fileName),
                 containerAsFolder);
 
             foreach ((string importFilePath, FileData file) in map)

@@ -63,8 +63,8 @@ public abstract class ContextActionProvider<TBase> : IContextActionProvider<TBas
     /// </summary>
     private static Action<ContextActionCollection, TBase> ConvertBuilder<T>(Action<ContextActionCollection, T> builder) where T : TBase
     {
-        return (actions, file) => {
-            if(file is T t) {
+        return (actions, data) => {
+            if(data is T t) {
                 builder(actions, t);
             }
        };
@@ -109,9 +109,9 @@ public abstract class ContextActionProvider<TBase1, TBase2> : IContextActionProv
 
     private static Action<ContextActionCollection, TBase1, TBase2> ConvertBuilder<T1, T2>(Action<ContextActionCollection, T1, T2> builder) where T1 : TBase1 where T2 : TBase2
     {
-        return (actions, file1, file2) => {
-            if(file1 is T1 t1) {
-                if(file2 is T2 t2) {
+        return (actions, data1, data2) => {
+            if(data1 is T1 t1) {
+                if(data2 is T2 t2) {
                     builder(actions, t1, t2);
                 }
             }

@@ -181,11 +181,11 @@ internal sealed class EditorService : IEditorService, IDisposable
 
     public async Task CloseTab(IEditorData tab)
     {
-        if (!_tabCache.TryGetValue(tab.Id, out var group))
+        if (!_tabCache.TryGetValue(tab.Id, out var instances))
         {
             return;
         }
-        if (!group.Remove(tab))
+        if (!instances.Remove(tab))
         {
             return;
         }
@@ -199,7 +199,7 @@ internal sealed class EditorService : IEditorService, IDisposable
             }
         }
 
-        if (group.Count == 0)
+        if (instances.Count == 0)
         {
             _tabCache.Remove(tab.Id);
         }
@@ -214,16 +214,16 @@ internal sealed class EditorService : IEditorService, IDisposable
         {
             return;
         }
-        if (!_tabCache.TryGetValue(tab.Id, out var group))
+        if (!_tabCache.TryGetValue(tab.Id, out var instances))
         {
             return;
         }
 
-        if (!foundTabGroup.Remove(tab) || !group.Remove(tab))
+        if (!foundTabGroup.Remove(tab) || !instances.Remove(tab))
         {
             return;
         }
-        if (group.Count == 0)
+        if (instances.Count == 0)
         {
             _tabCache.Remove(tab.Id);
         }
@@ -238,11 +238,11 @@ internal sealed class EditorService : IEditorService, IDisposable
         List<IEditorData> removedTabs = [];
         foreach (var tab in tabs)
         {
-            if (!_tabCache.TryGetValue(tab.Id, out var group))
+            if (!_tabCache.TryGetValue(tab.Id, out var instances))
             {
                 continue;
             }
-            if (!group.Remove(tab))
+            if (!instances.Remove(tab))
             {
                 continue;
             }
@@ -255,7 +255,7 @@ internal sealed class EditorService : IEditorService, IDisposable
                 }
             }
 
-            if (group.Count == 0)
+            if (instances.Count == 0)
             {
                 _tabCache.Remove(tab.Id);
             }
@@ -285,7 +285,7 @@ internal sealed class EditorService : IEditorService, IDisposable
         List<IEditorData> removedTabs = [];
         foreach (var tab in tabs)
         {
-            if (!_tabCache.TryGetValue(tab.Id, out var group))
+            if (!_tabCache.TryGetValue(tab.Id, out var instances))
             {
                 continue;
             }
@@ -293,12 +293,12 @@ internal sealed class EditorService : IEditorService, IDisposable
             {
                 continue;
             }
-            if (!group.Remove(tab))
+            if (!instances.Remove(tab))
             {
                 continue;
             }
 
-            if (group.Count == 0)
+            if (instances.Count == 0)
             {
                 _tabCache.Remove(tab.Id);
             }
@@ -489,20 +489,20 @@ internal sealed class EditorService : IEditorService, IDisposable
     /// </summary>
     public bool IsLastTab(IEditorData tab)
     {
-        return _tabCache.TryGetValue(tab.Id, out var group) && group.Count == 1;
+        return _tabCache.TryGetValue(tab.Id, out var instances) && instances.Count == 1;
     }
 
     public IReadOnlyCollection<IEditorData> GetAllUniqueTabs(FileData file, bool modifiedOnly = false)
     {
         List<IEditorData> uniqueTabs = [];
-        foreach (var group in _tabCache.Values)
+        foreach (var instances in _tabCache.Values)
         {
-            if (group.Count == 0)
+            if (instances.Count == 0)
             {
                 continue;
             }
             // One instance stands for each Id.
-            var tab = group.First();
+            var tab = instances.First();
             if (tab.File != file)
             {
                 continue;
@@ -519,13 +519,13 @@ internal sealed class EditorService : IEditorService, IDisposable
     public IReadOnlyCollection<IEditorData> GetAllUniqueTabs(bool modifiedOnly = false)
     {
         List<IEditorData> uniqueTabs = [];
-        foreach (var group in _tabCache.Values)
+        foreach (var instances in _tabCache.Values)
         {
-            if (group.Count == 0)
+            if (instances.Count == 0)
             {
                 continue;
             }
-            var tab = group.First();
+            var tab = instances.First();
             if (modifiedOnly && !tab.IsModified)
             {
                 continue;
@@ -538,18 +538,18 @@ internal sealed class EditorService : IEditorService, IDisposable
     public Task CloseFile(FileData file)
     {
         List<IEditorData> tabs = [];
-        foreach (var group in _tabCache.Values)
+        foreach (var instances in _tabCache.Values)
         {
-            if (group.Count == 0)
+            if (instances.Count == 0)
             {
                 continue;
             }
             // Each Id set is matched through one member's File, and the whole set is closed.
-            if (group.First().File != file)
+            if (instances.First().File != file)
             {
                 continue;
             }
-            tabs.AddRange(group);
+            tabs.AddRange(instances);
         }
         return CloseTabs(tabs);
     }
@@ -561,17 +561,17 @@ internal sealed class EditorService : IEditorService, IDisposable
         // entries are already gone.
         foreach (var file in files)
         {
-            foreach (var group in _tabCache.Values)
+            foreach (var instances in _tabCache.Values)
             {
-                if (group.Count == 0)
+                if (instances.Count == 0)
                 {
                     continue;
                 }
-                if (group.First().File != file)
+                if (instances.First().File != file)
                 {
                     continue;
                 }
-                tabs.AddRange(group);
+                tabs.AddRange(instances);
             }
         }
         return CloseTabs(tabs);
@@ -673,9 +673,9 @@ internal sealed class EditorService : IEditorService, IDisposable
 
     private void AddTabToCache(IEditorData tab)
     {
-        if (_tabCache.TryGetValue(tab.Id, out var group))
+        if (_tabCache.TryGetValue(tab.Id, out var instances))
         {
-            group.Add(tab);
+            instances.Add(tab);
         }
         else
         {
@@ -685,16 +685,16 @@ internal sealed class EditorService : IEditorService, IDisposable
 
     private void RemoveTabFromCache(IEditorData tab)
     {
-        if (!_tabCache.TryGetValue(tab.Id, out var group))
+        if (!_tabCache.TryGetValue(tab.Id, out var instances))
         {
             return;
         }
-        if (!group.Remove(tab))
+        if (!instances.Remove(tab))
         {
             return;
         }
 
-        if (group.Count > 0)
+        if (instances.Count > 0)
         {
             return;
         }

@@ -137,12 +137,12 @@ public class Header : ComponentBase, IDisposable
         // no active tab it is 0.
         _editorActionsCount = EditorService.ActiveTab is not null ? HeaderEditorContextActionProvider.GetActions(EditorService.ActiveTab).Count : 0;
 
-        EditorService.ActiveTabChanged += OnSelectedTabChanged;
+        EditorService.ActiveTabChanged += OnActiveTabChanged;
         BrowserContextService.ZoomChanged += OnZoomChanged;
 
     }
 
-    private void OnSelectedTabChanged(object sender, EventArgs args)
+    private void OnActiveTabChanged(object sender, EventArgs args)
     {
         _editorActionsCount = EditorService.ActiveTab is not null ? HeaderEditorContextActionProvider.GetActions(EditorService.ActiveTab).Count : 0;
         // Queued through InvokeAsync because the event may be raised outside the renderer's
@@ -252,7 +252,7 @@ public class Header : ComponentBase, IDisposable
 
     public void Dispose()
     {
-        EditorService.ActiveTabChanged -= OnSelectedTabChanged;
+        EditorService.ActiveTabChanged -= OnActiveTabChanged;
         BrowserContextService.ZoomChanged -= OnZoomChanged;
     }
 

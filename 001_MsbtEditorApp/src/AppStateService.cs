@@ -680,7 +680,7 @@ internal sealed class AppStateService : IAppStateService, IDisposable
             return true;
         }
 
-        // Ask whether or not to save changes
+        // Ask whether to revert the changes
         bool result = await _dialogService.ShowMessageDialog(
             $"Are you sure you want to revert changes on \"{file.Name}\"?",
             DialogButtons.OkCancel, true) == DialogButtons.Ok;
@@ -791,7 +791,7 @@ internal sealed class AppStateService : IAppStateService, IDisposable
             return;
         }
 
-        // Ask whether or not to save changes
+        // Ask whether to delete the file
         bool result = await _dialogService.ShowMessageDialog(
             $"Are you sure you want to delete \"{file.Name}\"? This action cannot be undone.",
             StatusType.Warning, DialogButtons.YesNo, true) == DialogButtons.Yes;
@@ -2891,7 +2891,7 @@ internal sealed class AppStateService : IAppStateService, IDisposable
     /// </summary>
     /// <param name="sender">The object where the event handler is attached.</param>
     /// <param name="args">The event data.</param>
-    /// <returns>True if the window should be closed. False if not.</returns>
+    /// <returns>True if the window should stay open. False if it may close.</returns>
     private bool OnWindowClosing(object? sender, EventArgs args)
     {
         // We need to wait for the result of this task because
